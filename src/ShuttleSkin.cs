@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Serializable so it is edited inline in its owning component's inspector.
+/// </summary>
+[System.Serializable]
+public class ShuttleSkin {
+	public Material 		saucer;
+	public Material			cannon;
+}
