@@ -1,6 +1,7 @@
 // The start: does the Unity player's part. Registers the scenes, loads the boot scene, runs frames and turns typed
 // lines into the stand-in's input. Commands: press NAME | drag NAME | drag DX DY | release | tap NAME |
-// touch FINGER press|drag|release [NAME] | key KEYCODE | button NAME | wait SECONDS | quit   ("#" starts a comment)
+// touch FINGER press NAME | touch FINGER drag NAME | touch FINGER drag DX DY | touch FINGER release |
+// key KEYCODE | button NAME | wait SECONDS | quit   ("#" starts a comment)
 using System;
 using System.Globalization;
 using UnityEngine;
@@ -25,13 +26,7 @@ public static class Program {
 		string rest = w.Length > 1 ? line.Substring(line.IndexOf(' ') + 1).Trim() : "";
 		switch (w[0]) {
 			case "press": Input.mousePosition = ScreenPoint(rest); Input.SetMouseButton(0, true); Host.Step(); break;
-			case "drag":
-				float dx, dy;
-				if (w.Length == 3 && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dx) && float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
-					Input.mousePosition += new Vector3(dx, dy, 0);
-				else Input.mousePosition = ScreenPoint(rest);
-				Host.Step(5);
-				break;
+			case "drag": Input.mousePosition = Moved(Input.mousePosition, rest); Host.Step(5); break;
 			case "release": Input.SetMouseButton(0, false); Host.Step(); break;
 			case "tap": Command("press " + rest); Command("release"); break;
 			case "touch": Touch(int.Parse(w[1]), w[2], w.Length > 3 ? line.Substring(line.IndexOf(w[2]) + w[2].Length).Trim() : ""); break;
@@ -45,9 +40,20 @@ public static class Program {
 	}
 
 	static void Touch(int finger, string action, string target) {
+		Vector3 at = Vector3.zero;
+		foreach (Touch t in Input.touches) if (t.fingerId == finger) at = t.position;
 		if (action == "release") Input.EndTouch(finger);
-		else Input.SetTouch(finger, ScreenPoint(target));
+		else Input.SetTouch(finger, action == "drag" ? Moved(at, target) : ScreenPoint(target));
 		Host.Step(action == "drag" ? 5 : 1);
+	}
+
+	// A drag goes to a named object or by "DX DY" pixels from where the pointer is.
+	static Vector3 Moved(Vector3 from, string target) {
+		string[] d = target.Split(' ');
+		float dx, dy;
+		if (d.Length == 2 && float.TryParse(d[0], NumberStyles.Float, CultureInfo.InvariantCulture, out dx) && float.TryParse(d[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
+			return from + new Vector3(dx, dy, 0);
+		return ScreenPoint(target);
 	}
 
 	static void Pulse(Action down, Action up) {
@@ -68,7 +74,7 @@ public static class Program {
 			Camera cam = (Camera)o;
 			Vector3 p = cam.WorldToScreenPoint(target);
 			RaycastHit hit;
-			if (cam.enabled && p.z > 0 && Physics.Raycast(cam.ScreenPointToRay(p), out hit) && hit.collider.transform.IsChildOf(go.transform)) { found = cam; break; }
+			if (cam.enabled && p.z > 0 && cam.pixelRect.Contains(p) && Physics.Raycast(cam.ScreenPointToRay(p), out hit) && hit.collider.transform.IsChildOf(go.transform)) { found = cam; break; }
 		}
 		return found != null ? found.WorldToScreenPoint(target) : Input.mousePosition;
 	}

@@ -103,7 +103,7 @@ public class AIController : MonoBehaviour {
 		if(playerController.myCurrentCannonBall){
 			return;
 		}
-		// Stays true until Shoot runs, so a new turn cannot start while one is aiming or waiting.
+		// Stays true until Shoot runs or no pick is found, so no new turn starts while one is aiming.
 		if(shooting){
 			return;
 		}
@@ -128,11 +128,12 @@ public class AIController : MonoBehaviour {
 			DecisionSetup(i, 0, -1);
 		}
 		maxScore = CalculateDecision();
-		// A hole index of -1 means no usable hole was found for the pick, so the turn is abandoned
-		// and the audio reset.
+		// A hole index of -1 means no usable hole was found for the pick, so the turn is abandoned,
+		// the audio reset and shooting cleared so real-time play tries again.
 		if(maxScore == -1 || decisionMatrix[maxScore].hole == -1){
 			playerController.audio.Stop();
 			playerController.audio.volume = 1;
+			shooting = false;
 			if(aiControllerPrime.debugCheck){
 				Debug.Log ("FAIL");
 			}

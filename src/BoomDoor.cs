@@ -26,7 +26,7 @@ public class BoomDoor : MonoBehaviour
 		if(objectHit.collider.CompareTag("Player")||objectHit.collider.CompareTag("PlayerModel"))
 		{
 			//Find Push direction
-			Vector3 pushDir = transform.position - objectHit.contacts[0].point;
+			Vector3 pushDir = objectHit.transform.position - objectHit.contacts[0].point;
 			objectHit.collider.rigidbody.WakeUp();
 			objectHit.collider.rigidbody.AddForce(pushDir * 500);
 			// recentSwitch stays true for one second after Switch, so several door hits in that

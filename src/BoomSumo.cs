@@ -59,5 +59,6 @@ public class BoomSumo : MonoBehaviour
 	
 	public void LateUpdate ()
 	{
+		AnimateLava();
 	}
 }

@@ -360,10 +360,10 @@ public class GameLobby : MonoBehaviour
 		for (var i = 0; i < lobbyShuttles.Length; i++) {
 			players[i].team = i;
 		}	
-		Rotate(lobbyShuttles[0].loc, 45, 10);
-		Rotate(lobbyShuttles[1].loc, 45, 10);
-		Rotate(lobbyShuttles[2].loc, -45, 10);
-		Rotate (lobbyShuttles[3].loc, -45, 10);
+		StartCoroutine(Rotate(lobbyShuttles[0].loc, 45, 10));
+		StartCoroutine(Rotate(lobbyShuttles[1].loc, 45, 10));
+		StartCoroutine(Rotate(lobbyShuttles[2].loc, -45, 10));
+		StartCoroutine(Rotate (lobbyShuttles[3].loc, -45, 10));
 	}
 
 	/// <summary>
@@ -371,10 +371,10 @@ public class GameLobby : MonoBehaviour
 	/// </summary>
 	public void SetTeams()
 	{	
-		Rotate(lobbyShuttles[0].loc, -45, 10);
-		Rotate(lobbyShuttles[1].loc, -45, 10);
-		Rotate(lobbyShuttles[2].loc, 45, 10);
-		Rotate (lobbyShuttles[3].loc, 45, 10);
+		StartCoroutine(Rotate(lobbyShuttles[0].loc, -45, 10));
+		StartCoroutine(Rotate(lobbyShuttles[1].loc, -45, 10));
+		StartCoroutine(Rotate(lobbyShuttles[2].loc, 45, 10));
+		StartCoroutine(Rotate (lobbyShuttles[3].loc, 45, 10));
 		players[0].team = 0;
 		players[2].team = 0;
 		

@@ -418,6 +418,7 @@ public class GamePrime : MonoBehaviour {
 			Invoke("NextRound", 2f);
 		}
 		gameWon = true;
+		gameObject.BroadcastMessage("EndGame", SendMessageOptions.DontRequireReceiver);
 		inputBlock.SetActive(true);
 		
 		Celebrate(winnerID);
@@ -518,8 +519,8 @@ public class GamePrime : MonoBehaviour {
 			CancelTheParty();
 		}
 		turns = 0;
-		cameraAnimate.FadeOut(.25f);
-		musicBox.FadeOut(.25f);
+		StartCoroutine(cameraAnimate.FadeOut(.25f));
+		StartCoroutine(musicBox.FadeOut(.25f));
 		// The reload waits for the same 0.25 s as both fades.
 		Invoke("ReloadLevel", .25f);
 	}
@@ -536,7 +537,7 @@ public class GamePrime : MonoBehaviour {
 			return;
 		}
 		
-		GameLobby.debugPowerup = GameLobby.validPowerUps[Random.Range(0, GameLobby.validPowerUps.Length - 1)];
+		GameLobby.debugPowerup = GameLobby.validPowerUps[Random.Range(0, GameLobby.validPowerUps.Length)];
 
 		ResetMatch();
 	}
@@ -603,9 +604,9 @@ public class GamePrime : MonoBehaviour {
 						_collider.transform.position.y,
 						_collider.transform.position.z
 					) - new Vector3(
-						this.transform.position.x,
+						damagePos.x,
 						_collider.transform.position.y,
-						this.transform.position.z
+						damagePos.z
 					);
 					
 					PlayerController pController = (PlayerController)_collider.GetComponent(typeof(PlayerController));
@@ -619,7 +620,7 @@ public class GamePrime : MonoBehaviour {
 					// Set our last player to hit the puck to 99 to make the puck go "neutral" style
 					Puck puck = _collider.GetComponent<Puck>();
 					puck.lastPlayerPush = 99;
-					puck.Activate(this.transform.position);
+					puck.Activate(damagePos);
 				}
 			}
 		}

@@ -24,7 +24,7 @@ public class GameStore : MonoBehaviour {
 		/// <summary>
 		/// MapData.mapName of each map the pack unlocks.
 		/// </summary>
-		public string[] maps;
+		public string[] maps = new string[0];
 		/// <summary>
 		/// 1 once bought or restored.
 		/// </summary>
@@ -32,12 +32,12 @@ public class GameStore : MonoBehaviour {
 		/// <summary>
 		/// The same ad in each aspect; every pack lists its aspects in the same order.
 		/// </summary>
-		public Ad[] ads;
+		public Ad[] ads = new Ad[0];
 	}
 
-	public MapPack[] mapPacks;
-	public MapPack allArenas;
-	public int currentPack;
+	public MapPack[] mapPacks = new MapPack[0];
+	public MapPack allArenas = new MapPack();
+	int currentPack;
 
 	public GameObject storeMenu;
 	public GameObject mapPackStore;

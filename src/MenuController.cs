@@ -26,8 +26,8 @@ public class MenuController : MonoBehaviour {
 	
 	public void NextMapPause()
 	{
-        // Hides itself first, then changes map directly or shows an ad.
-        base.gameObject.SetActive(false);
+        // Changes map directly or shows an ad. Its object, GamePrime, stays active: the reload,
+        // the fades and the presses on the ad run there.
         
         if (GameLobby.showAds != true)
         {

@@ -97,18 +97,18 @@ public class MousePrime : MonoBehaviour {
 	}
 
 	void Release () {
-		if (!aiming) {
-			aiming = null;
+		PlayerController player = aiming;
+		aiming = null;
+		if (!player) {
 			return;
 		}
-		aiming.mouseTracking = false;
+		player.mouseTracking = false;
 		// A release while input is blocked lets go of the aim without firing.
 		if (gamePrime.inputBlock.activeSelf) {
-			aiming.Cocked(false);
+			player.Cocked(false);
 		} else {
-			aiming.Fire();
+			player.Fire();
 		}
-		aiming = null;
 	}
 
 	/// <summary>

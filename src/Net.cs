@@ -10,9 +10,9 @@ public class Net : MonoBehaviour
 		{
 			Debug.Log ("puck entered trigger");
 			Puck puckScript = objectHit.GetComponent<Puck>();
-			// The last pusher's id is passed along, and a target without a Goal method raises no
-			// error.
-			messageTarget.SendMessage("Goal", puckScript.lastPlayerPush, SendMessageOptions.DontRequireReceiver);
+			// The target (the puck) respawns through its Net; the last pusher's id goes along
+			// unused.
+			messageTarget.SendMessage("Net", puckScript.lastPlayerPush, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }

@@ -251,7 +251,7 @@ public class PlayerController : MonoBehaviour {
 		// 1000 is a squared pixel distance, roughly a 32-pixel drag, below which the turret is not
 		// re-aimed so a tap does not snap it.
 		if(spinDirection.sqrMagnitude > 1000){
-			Quaternion newRotation = Quaternion.Euler(0, turret.transform.eulerAngles.y, 0);
+			Quaternion newRotation = Quaternion.Euler(0, angleNew, 0);
 			turret.transform.rotation = newRotation;
 		}
 
@@ -842,10 +842,9 @@ public class PlayerController : MonoBehaviour {
 				int givenPower;
 				bool validPower = false;
 				if(GameLobby.turnBasedParty && GameLobby.partyOn){
-					// Random.Range with int bounds excludes the upper bound, so with Length - 1 as
-					// the max the last entry of validPowerUps is never picked; a one-entry array
-					// always yields index 0.
-					givenPower = GameLobby.validPowerUps[Random.Range(0, GameLobby.validPowerUps.Length - 1)];
+					// Random.Range with int bounds excludes the upper bound, so Length as the max
+					// lets every entry of validPowerUps be picked.
+					givenPower = GameLobby.validPowerUps[Random.Range(0, GameLobby.validPowerUps.Length)];
 				} else {
 					givenPower = GameLobby.debugPowerup;
 				}

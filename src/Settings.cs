@@ -14,6 +14,8 @@ public class Settings : MonoBehaviour {
 	public Button btnInstructions;
 	public Button btnRealtime;
 	public Button btnChaotic;
+	public Button btnTeamParty;
+	public Button btnPowerUpParty;
 
 	public void Start () {
 		// The values outlive the lobby, so its option buttons are set from them each time it loads.
@@ -21,6 +23,8 @@ public class Settings : MonoBehaviour {
 		if (btnInstructions) btnInstructions.SetState(instructions);
 		if (btnRealtime) btnRealtime.SetState(GameLobby.realTime);
 		if (btnChaotic) btnChaotic.SetState(!GameLobby.disableEnvironmental);
+		if (btnTeamParty) btnTeamParty.SetState(!GameLobby.ffa);
+		if (btnPowerUpParty) btnPowerUpParty.SetState(GameLobby.partyOn);
 	}
 
 	public void ToggleMusic () {

@@ -114,7 +114,16 @@ namespace UnityEngine {
 		public void Clear() { particleCount = 0; }
 	}
 
-	public class AnimationClip : Object { public float length = 1; }
+	// An event in a clip: at time seconds into the clip, functionName is sent to the animated object.
+	public sealed class AnimationEvent { public float time; public string functionName, stringParameter; }
+	public class AnimationClip : Object {
+		public float length = 1;
+		internal List<AnimationEvent> eventList = new List<AnimationEvent>();
+		public AnimationEvent[] events { get { return eventList.ToArray(); } set { eventList = new List<AnimationEvent>(value); } }
+		public void AddEvent(AnimationEvent e) { eventList.Add(e); }
+	}
+	// The controller asset of an Animator: here only its clips, one per state, named as the state.
+	public class RuntimeAnimatorController : Object { public AnimationClip[] animationClips = new AnimationClip[0]; }
 	public class AnimationState {
 		public string name;
 		public float speed = 1, time, normalizedTime, weight;
@@ -154,13 +163,41 @@ namespace UnityEngine {
 		public System.Collections.IEnumerator GetEnumerator() { return states.Values.GetEnumerator(); }
 	}
 
+	// Plays named states; the events of the state's clip (runtimeAnimatorController) are sent to the object as the clip
+	// passes them, in scaled time, until another state is played.
 	public class Animator : Behaviour {
 		public float speed = 1;
 		public string state;
+		public RuntimeAnimatorController runtimeAnimatorController;
 		Dictionary<string, object> parameters = new Dictionary<string, object>();
+		List<AnimationEvent> pending = new List<AnimationEvent>();
+		float stateStart;
+		static List<Animator> playing = new List<Animator>();
 		public void Play(string stateName) { Play(stateName, -1, 0f); }
 		public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
-		public void Play(string stateName, int layer, float normalizedTime) { state = stateName; Host.Print("[animator] " + name + ": " + stateName); }
+		public void Play(string stateName, int layer, float normalizedTime) {
+			state = stateName;
+			Host.Print("[animator] " + name + ": " + stateName);
+			pending.Clear();
+			stateStart = Time.time;
+			if (runtimeAnimatorController != null)
+				foreach (AnimationClip c in runtimeAnimatorController.animationClips)
+					if (c.name == stateName) pending.AddRange(c.eventList);
+			if (pending.Count > 0 && !playing.Contains(this)) playing.Add(this);
+		}
+		internal static void Reset() { playing.Clear(); }
+		// Sends the events that are due (the host calls this once a frame, after Update).
+		internal static void SendEvents() {
+			foreach (Animator a in playing.ToArray()) {
+				if (!a || a.pending.Count == 0) { playing.Remove(a); continue; }
+				if (!a.isActiveAndEnabled) continue;
+				foreach (AnimationEvent e in a.pending.ToArray()) {
+					if (!a.pending.Contains(e) || a.stateStart + e.time / a.speed > Time.time + 1e-5f) continue;
+					a.pending.Remove(e);
+					a.gameObject.SendMessage(e.functionName, e.stringParameter);
+				}
+			}
+		}
 		public void SetTrigger(string name) { parameters[name] = true; Host.Print("[animator] " + this.name + ": " + name); }
 		public void SetBool(string name, bool value) { parameters[name] = value; }
 		public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && (bool)v; }

@@ -56,7 +56,7 @@ namespace UnityEngine {
 			foreach (GameObject go in objects.ToArray()) DestroyNow(go);
 			objects.Clear(); behaviours.Clear(); coroutines.Clear(); invocations.Clear(); destroyQueue.Clear();
 			output.Clear(); sceneToLoad = null; loadedScene = null;
-			Time.Reset(); Input.Reset(); Physics.Reset();
+			Time.Reset(); Input.Reset(); Physics.Reset(); Animator.Reset();
 		}
 
 		public static void Run(float seconds) {
@@ -76,6 +76,7 @@ namespace UnityEngine {
 				Time.inFixed = false;
 			}
 			foreach (MonoBehaviour b in Live()) if (b.started && b.isActiveAndEnabled) Message(b, "Update", null);
+			Animator.SendEvents();
 			foreach (Invocation inv in invocations.ToArray()) {
 				if (!invocations.Contains(inv) || inv.due > Time.time + 1e-5f) continue;
 				if (inv.repeat > 0) inv.due += inv.repeat; else invocations.Remove(inv);

@@ -1,0 +1,218 @@
+using System.Globalization;
+using UnityEngine;
+using Xunit;
+
+// Jobs 26-30: the arena mechanics, built inside a running match of the start's arena scene and driven by the game's
+// own turns, shots, blasts and contacts; then the rules they rest on.
+public class Arenas2 {
+	static PlayerController P(int i) { return GameLobby.players[i].controller; }
+	static bool Saw(string line) { return Host.output.Contains(line); }
+	static int Count(string line) { return Host.output.FindAll(l => l == line).Count; }
+	static void NoErrors() { Assert.DoesNotContain(Host.output, l => l.StartsWith("[error]")); }
+	static int TurnPlayer() { for (int i = 0; i < 4; i++) if (GameLobby.players[i].active && P(i).turn) return i; return -1; }
+	// Two humans; returns the player whose turn it is.
+	static int Match() {
+		World.Match(new[] { "human", "human" });
+		World.Until(() => TurnPlayer() != -1, 20);
+		return TurnPlayer();
+	}
+	static GameObject Obj(string name, Vector3 at, Transform parent = null) {
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		go.transform.position = at;
+		return go;
+	}
+	static T Box<T>(GameObject go, Vector3 size, bool trigger) where T : MonoBehaviour {
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.size = size;
+		box.isTrigger = trigger;
+		go.AddComponent<Utility>();
+		go.AddComponent<AudioSource>();
+		return go.AddComponent<T>();
+	}
+	static UniversalSwitch Switch(GameObject go, int budget) {
+		UniversalSwitch s = go.GetComponent<UniversalSwitch>() ?? Box<UniversalSwitch>(go, Vector3.one * 2, true);
+		s.activationsPerTurn = budget;
+		s.linkedSwitchs = new UniversalSwitch[0]; s.movers = new UniversalSwitch.Mover[0]; s.rotators = new UniversalSwitch.Rotator[0];
+		s.pushers = new UniversalSwitch.Pusher[0]; s.triggerObjects = new UniversalSwitch.TriggerObject[0];
+		return s;
+	}
+	static Vector3 Flat(Vector3 v) { v.y = 0; return v.normalized; }
+	// The shooter presses its saucer and drags away from the target: the release fires at it.
+	static void Shoot(int shooter, Vector3 target) {
+		Vector3 d = (Camera.main.WorldToScreenPoint(P(shooter).transform.position) - Camera.main.WorldToScreenPoint(target)).normalized * 150;
+		World.Type("press Player" + shooter + "/PlayerTouch", string.Format(CultureInfo.InvariantCulture, "drag {0} {1}", d.x, d.y), "release");
+	}
+	// A tap detonates the ball once it is within reach of the point.
+	static void DetonateAt(int shooter, Vector3 point, float reach) {
+		SmartBall ball = P(shooter).myCurrentCannonBall;
+		World.Until(() => (ball.transform.position - point).magnitude < reach, 3);
+		World.Type("tap Ground");
+	}
+	// The turn player fires off the arena; returns when the next turn has begun.
+	static void PassTurn() {
+		int turns = Count("[sound] sfx_TurnBegin");
+		Shoot(TurnPlayer(), P(TurnPlayer()).transform.position * 2);
+		World.Until(() => Count("[sound] sfx_TurnBegin") > turns && TurnPlayer() != -1, 15);
+	}
+	static void Fall(int i) { P(i).transform.position = GameObject.Find("DeathZone/Hole2").transform.position; }
+
+	[Fact]
+	public void TimeBattleHandTurnsToTheNextHoleAndAHoleOpensEachTurn() {
+		Match();
+		TimeBattle battle = null;
+		GameObject[] covers = new GameObject[4];
+		Host.Build(() => {
+			GameObject go = Obj("TimeBattle", Vector3.zero);
+			go.AddComponent<Utility>();
+			battle = go.AddComponent<TimeBattle>();
+			battle.hand = Obj("Hand", Vector3.zero).AddComponent<Hand>();
+			battle.hand.speed = 90;
+			battle.deathHoles = new TimeBattle.DeathHole[4];
+			for (int i = 0; i < 4; i++) {
+				// Hole 3 lies by player 0, and a hole a player is near is never chosen.
+				covers[i] = Obj("Cover" + i, i < 3 ? Quaternion.Euler(0, 90 * i, 0) * new Vector3(0, 0, 12) : P(0).transform.position + Vector3.right * 3);
+				battle.deathHoles[i] = new TimeBattle.DeathHole { holeCover = covers[i], angle = 90 * i };
+			}
+			battle.holes = new[] { Obj("NextHole", Vector3.zero).transform, Obj("OpenHole", Vector3.zero).transform };
+			battle.playerMask = 1 << LayerMask.NameToLayer("Player");
+		});
+		Host.Step();
+		Assert.Equal(GamePrime.instance.transform, battle.transform.parent);
+		for (int turn = 0; turn < 3; turn++) {
+			int chosen = battle.nextHole;
+			Assert.NotEqual(3, chosen);
+			Assert.Equal(covers[chosen].transform.position, battle.holes[0].position);
+			PassTurn();
+			// The turn's Next opened the chosen hole and covered the one before; the hand had come round to the
+			// hole chosen next before the new turn began.
+			for (int i = 0; i < 4; i++) Assert.Equal(i != chosen, covers[i].activeSelf);
+			Assert.Equal(covers[chosen].transform.position, battle.holes[1].position);
+			Assert.InRange(Quaternion.Angle(battle.hand.transform.rotation, Quaternion.Euler(0, battle.deathHoles[battle.nextHole].angle, 0)), 0f, 1f);
+		}
+		Assert.Equal(3, Count("[sound] sfx_TurnBegin") - 1);
+		NoErrors();
+	}
+
+	[Fact]
+	public void PinballBumperAndFlipperPushPlayersBackAndScore() {
+		int s = Match();
+		PinballScore score = null;
+		UniversalSwitch flipper = null;
+		Host.Build(() => {
+			score = Obj("PinballScore", Vector3.zero).AddComponent<PinballScore>();
+			score.scoreText = Obj("Score", Vector3.zero).AddComponent<TextMesh>();
+			score.ballText = Obj("Balls", Vector3.zero).AddComponent<TextMesh>();
+			Box<PinballBumper>(Obj("Bumper", P(0).transform.position + Vector3.right * 4), Vector3.one * 2, false);
+			GameObject f = Obj("Flipper", P(1).transform.position + Vector3.left * 4);
+			flipper = Switch(Box<UniversalSwitch>(f, new Vector3(1, 1, 3), false).gameObject, -1);
+			flipper.rotators = new[] { new UniversalSwitch.Rotator { rotateObject = f, openSound = "", closeSound = "" } };
+			f.AddComponent<PinballFlipper>().universalSwitch = flipper;
+		});
+		P(0).rigidbody.velocity = Vector3.right * 20;
+		P(1).rigidbody.velocity = Vector3.left * 20;
+		Host.Run(0.3f);
+		Assert.True(P(0).rigidbody.velocity.x < 0 && P(1).rigidbody.velocity.x > 0);
+		Assert.True(Saw("[sound] sfx_PinballBumper") && Saw("[sound] sfx_PinballFlipper"));
+		Assert.InRange(flipper.transform.eulerAngles.y, 20f, 46f);
+		Host.Run(2);
+		// The flipper swung back home by itself; the bumper's 100 points rolled up on the display.
+		Assert.True(flipper.RotatorsAreAtHome() && Quaternion.Angle(flipper.transform.rotation, Quaternion.identity) <= 1);
+		Assert.True(Saw("[text] Score: 50") && Saw("[text] Score: 100"));
+		Assert.Equal("••", score.ballText.text);
+		// A player lost: 1000 points, one ball less.
+		Fall(1 - s);
+		World.Until(() => score.scoreText.text == "1100", 3);
+		Assert.True(Saw("[text] Score: 600") && Saw("[text] Score: 1100"));
+		Assert.Equal("•", score.ballText.text);
+		NoErrors();
+	}
+
+	[Fact]
+	public void HockeyBlastsPushThePuckIntoTheNetAndOntoAPlayer() {
+		int s = Match(), o = 1 - s;
+		Vector3 a = P(s).transform.position, b = P(o).transform.position, ab = Flat(b - a), side = Vector3.Cross(Vector3.up, ab);
+		Puck puck = null;
+		Host.Build(() => {
+			GameObject p = Obj("Puck", a + side * 18 + Vector3.up * 0.5f);
+			p.tag = "Puck";
+			p.AddComponent<SphereCollider>();
+			p.AddComponent<Rigidbody>().mass = 5;
+			p.AddComponent<Friction>();
+			puck = p.AddComponent<Puck>();
+			p.AddComponent<Utility>();
+			puck.respawnPoint = Obj("Faceoff", b - ab * 18 + Vector3.up * 0.5f).transform;
+			Box<Net>(Obj("Net", a + side * 25), Vector3.one * 4, true).messageTarget = p;
+		});
+		// The shooter's blast drives the puck into the net: it is back on the faceoff spot.
+		Shoot(s, puck.transform.position);
+		DetonateAt(s, puck.transform.position, 4);
+		Assert.Equal(s, puck.lastPlayerPush);
+		World.Until(() => Saw("[log] puck entered trigger"), 3);
+		Assert.Equal(puck.respawnPoint.position, puck.transform.position);
+		Assert.Equal(99, puck.lastPlayerPush);
+		// The other player blasts it back across the arena: it knocks the shooter back, credited to them, and stops.
+		World.Until(() => TurnPlayer() == o, 15);
+		Shoot(o, puck.transform.position);
+		DetonateAt(o, puck.transform.position, 4);
+		World.Until(() => P(s).rigidbody.velocity.sqrMagnitude > 1, 3);
+		Assert.True(Vector3.Dot(P(s).rigidbody.velocity, a - b) > 0);
+		Assert.Equal(o, P(s).lastHit);
+		Assert.Equal(Vector3.zero, puck.rigidbody.velocity);
+		NoErrors();
+	}
+
+	[Fact]
+	public void SwitchSpendsItsTurnBudgetOnDoorGatePusherAndGridlockDoor() {
+		int s = Match(), o = 1 - s;
+		Vector3 c = Vector3.up, b = P(o).transform.position;
+		UniversalSwitch sw = null;
+		GameObject door = null, gate = null, bumper = null;
+		PusherObject pusher = null;
+		Host.Build(() => {
+			Obj("SwitchController", Vector3.zero, GamePrime.instance.transform).AddComponent<SwitchController>();
+			GameObject g = Obj("DoorSwitch", c);
+			g.tag = "Switch";
+			sw = Switch(g, 1);
+			door = Obj("Door", c + Vector3.right * 5);
+			gate = Obj("Gate", c + Vector3.left * 5);
+			// The pusher zone lies over the other player; it pushes saucer models toward the middle.
+			pusher = Box<PusherObject>(Obj("Pusher", b), new Vector3(6, 4, 6), true);
+			pusher.pushDirection = -Flat(b) * 300;
+			Obj("Model", b, P(o).transform).AddComponent<SphereCollider>().tag = "PlayerModel";
+			GameObject gridlock = Obj("GridlockDoor", c + Vector3.forward * 8);
+			gridlock.AddComponent<Animation>();
+			gridlock.AddComponent<GridlockDoor>();
+			sw.movers = new[] { new UniversalSwitch.Mover { moveObject = door, moveTarget = Obj("DoorOpen", c + new Vector3(5, 0, 5)), duration = 0.5f } };
+			sw.rotators = new[] { new UniversalSwitch.Rotator { rotateObject = gate, degreesToRotate = 90, openSound = "OpenDoor", closeSound = "" } };
+			sw.pushers = new[] { new UniversalSwitch.Pusher { pusherObject = pusher.gameObject, particleEffects = new[] { pusher.gameObject.AddComponent<ParticleSystem>() }, pushSound = "Swipe" } };
+			sw.triggerObjects = new[] { new UniversalSwitch.TriggerObject { triggerObjects = new[] { gridlock }, positionMatters = false, linkedToTriggerSwitches = new UniversalSwitch[0] } };
+			bumper = Obj("Bumper", b + Vector3.forward * 3);
+			Box<ImpactToggle>(bumper, Vector3.one, false).linkedSwitch = sw;
+		});
+		// The other player slides into the impact toggle: everything the switch holds goes into action.
+		P(o).rigidbody.velocity = Vector3.forward * 10;
+		Host.Run(1.5f);
+		Assert.Equal(c + new Vector3(5, 0, 5), door.transform.position);
+		Assert.InRange(gate.transform.eulerAngles.y, 89f, 90f);
+		Assert.True(pusher.forceActive && pusher.particleSystem.enableEmission);
+		Assert.True(Saw("[sound] sfx_OpenDoor") && Saw("[sound] sfx_Swipe") && Saw("[sound] sfx_Begin") && Saw("[animation] GridlockDoor: Open"));
+		Assert.True(Vector3.Dot(P(o).transform.position - b, -Flat(b)) > 1);
+		// The shooter's blast on the switch in the same turn finds the budget spent.
+		Shoot(s, c);
+		DetonateAt(s, c, 3);
+		Assert.True(Saw("[sound] Detonation"));
+		Host.Run(1);
+		Assert.Equal(c + new Vector3(5, 0, 5), door.transform.position);
+		Assert.Equal(1, Count("[sound] sfx_OpenDoor"));
+		// The turn's Next restores it: sliding back into the toggle shuts everything again.
+		World.Until(() => TurnPlayer() == o, 15);
+		P(o).rigidbody.velocity = (bumper.transform.position - P(o).transform.position).normalized * 10;
+		Host.Run(2);
+		Assert.Equal(c + Vector3.right * 5, door.transform.position);
+		Assert.InRange(Quaternion.Angle(gate.transform.rotation, Quaternion.identity), 0f, 1f);
+		Assert.False(pusher.forceActive);
+		Assert.True(Saw("[animation] GridlockDoor: Close"));
+		NoErrors();
+	}
+}
