@@ -93,6 +93,11 @@ public static partial class Scenes {
 				Obj("DropZone", spawn.transform, Vector3.zero);
 			}
 			Obj("PowerUpSpawn", null, new Vector3(30, 1, 20)).tag = "PowerUpSpawn";
+			// Where a CPU player teleports itself out of danger.
+			Obj("SafeSpot", null, new Vector3(0, 1, 0)).tag = "SafeSpot";
+			// The project's layer matrix: the teleport shot passes through saucers, the saucer's hull does not claim crates.
+			Physics.IgnoreLayerCollision(LayerMask.NameToLayer("OnlyCollideMap"), player);
+			Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Ignore Raycast"), crate);
 			GameObject death = Obj("DeathZone", null, Vector3.zero);
 			DeathController deathController = Add<DeathController>(death);
 			Add<Utility>(death);
@@ -184,6 +189,10 @@ public static partial class Scenes {
 			pc.weeOne = wee.GetComponent<WeeOne>();
 			pc.weeOne.weeClone = Wee(Prefab("WeeOne"));
 			Sphere(Obj("PlayerTouch", root.transform, Vector3.zero), 2.5f, true);
+			// The hull: the child collider a hair dryer pushes the body through.
+			GameObject hull = Obj("Hull", body.transform, Vector3.zero);
+			hull.tag = "PlayerModel"; hull.layer = LayerMask.NameToLayer("Ignore Raycast");
+			Sphere(hull, 0.5f, true);
 
 			pc.mySmartBall = Ball();
 			GameObject shown = Prefab("Projectile");
@@ -196,7 +205,7 @@ public static partial class Scenes {
 			pc.aimPointPrefab = aimPoint;
 			pc.immovablePrefab = Prefab("Shield");
 			Add<SpringJoint>(pc.anchorHookPrefab = Prefab("AnchorHook"));
-			pc.soundEffects = new SoundEffects { takeHit = Clip("TakeHit") };
+			pc.soundEffects = new SoundEffects { takeHit = Clip("TakeHit"), immovable = Clip("Shield"), rotation = Clip("Turret") };
 			pc.aimLineMask = 1 << map;
 			pc.aimPointMask = 1 << map;
 			pc.teleportLayer = 1 << player;
@@ -233,7 +242,8 @@ public static partial class Scenes {
 			Add<MeshRenderer>(Obj("Shadow", sb.shadowWidget.transform, Vector3.zero));
 			sb.explosiveLayer = ~0;
 			sb.breakLayer = 1 << map;
-			sb.giantCannonballScale = 3;
+			// Twice the plain ball, clear of the shooter's own saucer.
+			sb.giantCannonballScale = 1;
 			sb.giantCannonballPhysics = new PhysicMaterial();
 			GameObject model = Prefab("SpecialModel");
 			GameObject magnet = Prefab("Magnet");
@@ -242,19 +252,20 @@ public static partial class Scenes {
 			Add<Utility>(field);
 			Add<Magnet>(field);
 			GameObject hook = Prefab("Hook");
-			Add<SpringJoint>(hook);
+			Add<SpringJoint>(hook).spring = 0;
 			Add<LineRenderer>(hook);
-			Add<GrapplingHook>(hook).sqrRangeToDestroy = 4;
+			GrapplingHook grapplingHook = Add<GrapplingHook>(hook);
+			grapplingHook.sqrRangeToDestroy = 4; grapplingHook.projectileSpeed = 50;
 			GameObject dryer = Prefab("Hairdryer");
 			Box(dryer, new Vector3(3, 2, 10), true).center = new Vector3(0, 0, 6);
 			Add<Hairdryer>(dryer).pushDirection = new Vector3(0, 0, 500);
 			sb.smartBalls = new SmartBallClass[10];
 			for (int i = 0; i < 10; i++) sb.smartBalls[i] = new SmartBallClass { special = "", radius = 10, detonates = true, power = 30000 };
-			sb.smartBalls[1] = new SmartBallClass { special = "Magnet", radius = 10, detonates = true, power = 30000, bombPackage = magnet, projectile = model };
+			sb.smartBalls[1] = new SmartBallClass { special = "Magnet", radius = 10, detonates = true, power = 1, bombPackage = magnet, projectile = model };
 			sb.smartBalls[2] = new SmartBallClass { special = "GiantCannonball", radius = 3, detonates = true, power = 5, projectile = model };
 			sb.smartBalls[4] = new SmartBallClass { special = "Teleport", radius = 5, detonates = true, power = 1, projectile = model };
 			sb.smartBalls[6] = new SmartBallClass { special = "Grappling", radius = 1, detonates = true, power = 1, bombPackage = hook };
-			sb.smartBalls[8] = new SmartBallClass { special = "Hairdryer", radius = 5, detonates = true, power = 1, bombPackage = dryer };
+			sb.smartBalls[8] = new SmartBallClass { special = "Hairdryer", radius = 1, detonates = true, power = 1, bombPackage = dryer };
 			return root;
 		}
 

@@ -612,7 +612,7 @@ public class GamePrime : MonoBehaviour {
 					PlayerController pController = (PlayerController)_collider.GetComponent(typeof(PlayerController));
 					
 					if (pController.playerID == playerID) {
-						return;
+						continue;
 					}
 					pController.TakeHit(playerID);
 					_collider.rigidbody.AddForce(relPos.normalized * (spawnPower * powerMultiplier));

@@ -215,4 +215,197 @@ public class Arenas2 {
 		Assert.True(Saw("[animation] GridlockDoor: Close"));
 		NoErrors();
 	}
+
+	[Fact]
+	public void ShotBreaksWallAndFloorAndASliderMeetsCrystalWaterHoleAndAbyss() {
+		int s = Match(), o = 1 - s;
+		Vector3 a = P(s).transform.position, b = P(o).transform.position, ac = Flat(-a), bo = Flat(b);
+		GameObject wall = null, tile = null, hole = null, patch = null, crystal = null;
+		Host.Build(() => {
+			wall = Obj("CrackedWall", a + ac * 6 + Vector3.up * 0.5f);
+			BreakWall breakWall = Box<BreakWall>(wall, new Vector3(2, 3, 2), false);
+			breakWall.soundEffect = "Crumble";
+			breakWall.particleEffect = "CrystalCrack";
+			Box<DestroyCannonball>(Obj("Vortex", a + ac * 15), new Vector3(2, 4, 2), true);
+			tile = Obj("Break", a + ac * 15 + Vector3.up * -0.4f);
+			tile.tag = "ground";
+			tile.layer = LayerMask.NameToLayer("Map");
+			BreakFloor floor = Box<BreakFloor>(tile, new Vector3(3, 0.2f, 3), false);
+			floor.particleEffect = "CrystalCrack";
+			floor.hole = hole = Obj("Hole", tile.transform.position);
+			floor.backUpHole = patch = Obj("Patch", tile.transform.position);
+			hole.SetActive(false);
+			GameObject sea = Obj("Sea", Vector3.zero);
+			DeathController death = sea.AddComponent<DeathController>();
+			sea.AddComponent<Utility>();
+			crystal = Obj("Crystal", b + bo * 3);
+			Box<CrystalCrack>(crystal, Vector3.one, false);
+			Box<DetectSurfaceHit>(Obj("Water", b + bo * 6, sea.transform), Vector3.one, true).deathController = death;
+			Box<DetectFall>(Obj("FallHole", b + bo * 9, sea.transform), Vector3.one, true).deathController = death;
+			Box<DetectDeath>(Obj("Abyss", b + bo * 12, sea.transform), Vector3.one, true).deathController = death;
+			Box<SharkGrowl>(Obj("Shark", Vector3.zero), Vector3.one, true).randomTimeAdded = 0;
+		});
+		float built = Time.time;
+		// The ball cracks the wall, flies on into the vortex, which sets it off over the breakable floor.
+		Shoot(s, Vector3.zero);
+		World.Until(() => Saw("[sound] Detonation"), 2);
+		Host.Step(10);
+		Assert.True(Saw("[sound] sfx_Crumble") && Saw("[sound] sfx_BreakFloor"));
+		Assert.True(!wall && !tile && hole.activeSelf && !patch.activeSelf);
+		// The other player slides out over the crystal, the water, the fall hole and into the abyss.
+		P(o).rigidbody.velocity = bo * 40;
+		World.Until(() => P(o).dead, 2);
+		Assert.True(Saw("[sound] sfx_CrystalCrack") && !crystal);
+		Assert.NotNull(GameObject.Find("SlimeSplash(Clone)"));
+		Assert.NotNull(P(o).corpse);
+		World.Until(() => Saw("[text] Banner: " + GameLobby.playerNames[s] + " WINS"), 5);
+		Assert.True(Saw("[text] Banner: " + GameLobby.playerNames[s] + " WINS"));
+		// The shark growls ten seconds after the map began.
+		World.Until(() => Saw("[sound] sfx_Growl"), 12);
+		Assert.InRange(Time.time - built, 10f, 10.1f);
+		NoErrors();
+	}
+
+	[Fact]
+	public void MeteorStrikeKnocksPlayersBackAndSetsOffSwitchesAndPucksNearIt() {
+		int s = Match(), o = 1 - s;
+		PowerUpPrime prime = GamePrime.instance.powerUpPrime;
+		// One meteor: the rain of fire ends before a second one is due.
+		prime.hellfireAmount = 2;
+		prime.Hellfire();
+		Meteor meteor = (Meteor)Object.FindObjectOfType(typeof(Meteor));
+		Host.Step();
+		Vector3 landing = meteor.transform.position + meteor.rigidbody.velocity / meteor.meteorSpeed;
+		UniversalSwitch sw = null;
+		GameObject door = null;
+		Puck puck = null;
+		Host.Build(() => {
+			GameObject rock = Obj("Rock", landing + Vector3.down);
+			rock.AddComponent<BoxCollider>().size = new Vector3(20, 2, 20);
+			GameObject g = Obj("Switch", landing + Vector3.right * 4);
+			g.tag = "Switch";
+			sw = Switch(g, -1);
+			door = Obj("Door", landing);
+			sw.movers = new[] { new UniversalSwitch.Mover { moveObject = door, moveTarget = Obj("DoorOpen", landing + Vector3.up * 5) } };
+			GameObject p = Obj("Puck", landing + Vector3.back * 4 + Vector3.up);
+			p.tag = "Puck";
+			p.AddComponent<SphereCollider>();
+			p.AddComponent<Rigidbody>().mass = 5;
+			puck = p.AddComponent<Puck>();
+			puck.lastPlayerPush = s;
+		});
+		P(o).transform.position = landing + Vector3.left * 4 + Vector3.up * 0.5f;
+		World.Until(() => !meteor, 2);
+		Assert.Equal(1, Count("[sound] sfx_MeteorStrike"));
+		Assert.True(P(o).rigidbody.velocity.x < 0 && P(o).lastHit == 99);
+		Assert.True(puck.rigidbody.velocity.z < 0 && puck.lastPlayerPush == 99);
+		Host.Run(1.5f);
+		Assert.Equal(landing + Vector3.up * 5, door.transform.position);
+		NoErrors();
+	}
+
+	[Fact]
+	public void RespawnBlastsThePlayerOnTheDropZoneAway() {
+		int s = Match(), o = 1 - s;
+		GameLobby.lives = GameLobby.respawnRace = true;
+		SmartSpawn spawn = GameObject.Find("Spawn" + o).GetComponent<SmartSpawn>();
+		Fall(o);
+		Host.Step(2);
+		Assert.True(P(o).dead && !spawn.occupied);
+		// A round later the shooter ends its turn standing on the fallen player's spawn: the respawn blasts it off.
+		PassTurn();
+		P(s).transform.position = spawn.transform.position + Vector3.right * 2;
+		Host.Step(2);
+		Assert.True(spawn.occupied && P(o).dead);
+		Shoot(s, P(s).transform.position * 2);
+		World.Until(() => !P(o).dead, 5);
+		Assert.Equal(spawn.transform.position, P(o).transform.position);
+		Assert.NotNull(GameObject.Find("Dropzone(Clone)"));
+		Assert.True(P(s).rigidbody.velocity.x > 0 && P(s).lastHit == o && Saw("[sound] TakeHit"));
+		NoErrors();
+	}
+
+	[Fact]
+	public void TurnstileSpinsOnlyFromBlastsBehindIt() {
+		int s = Match();
+		Vector3 c = Vector3.up, ac = Flat(c - P(s).transform.position);
+		Rigidbody behind = null, before = null;
+		Host.Build(() => {
+			foreach (string name in new[] { "Behind", "Before" }) {
+				// Each turnstile faces along the shot: the blast lies behind the first and before the second.
+				GameObject t = Obj(name, c + ac * (name == "Behind" ? 3 : -6) - Vector3.Cross(Vector3.up, ac) * 3);
+				t.transform.rotation = Quaternion.LookRotation(ac);
+				t.tag = "Switch";
+				t.AddComponent<BoxCollider>().size = new Vector3(4, 1, 0.5f);
+				t.AddComponent<PhysicsRotate>().force = 100;
+				if (name == "Behind") behind = t.AddComponent<Rigidbody>(); else before = t.AddComponent<Rigidbody>();
+			}
+		});
+		Shoot(s, c);
+		DetonateAt(s, c, 3);
+		Assert.True(behind.angularVelocity.y > 0);
+		Assert.Equal(Vector3.zero, before.angularVelocity);
+		NoErrors();
+	}
+
+	[Fact]
+	public void MagnetGoesOffAtATouchAndRejectZonesPushPlayersOut() {
+		int s = Match(), o = 1 - s;
+		Vector3 a = P(s).transform.position, b = P(o).transform.position;
+		GameObject magnet = P(s).mySmartBall.GetComponent<SmartBall>().smartBalls[1].bombPackage;
+		Host.Build(() => {
+			// The magnet's core: a player touching it sets the magnet off at once.
+			GameObject core = Obj("Core", magnet.transform.position, magnet.transform);
+			core.AddComponent<SphereCollider>().isTrigger = true;
+			core.AddComponent<MagnetTrigger>().magnet = magnet.GetComponentInChildren<Magnet>();
+			Box<RejectPlayer>(Obj("Forcefield", a + Vector3.right), new Vector3(4, 4, 4), true);
+		});
+		// The reject zone beside the shooter shoves it out sideways.
+		Host.Step(5);
+		Assert.True(P(s).rigidbody.velocity.x < 0);
+		P(s).EquipPowerUp(1);
+		Shoot(s, b);
+		DetonateAt(s, b, 16);
+		Magnet field = (Magnet)Object.FindObjectOfType(typeof(Magnet));
+		// The other player drifts into the field, is drawn to the core and blown back, credited to the shooter.
+		P(o).rigidbody.velocity = (field.transform.position - b).normalized * 35;
+		float detonated = Time.time;
+		World.Until(() => !field, 3);
+		Assert.True(Time.time - detonated < 1 && Saw("[sound] TakeHit"));
+		Assert.True(P(o).lastHit == s && Vector3.Dot(P(o).rigidbody.velocity, b - a) > 0);
+		NoErrors();
+	}
+
+	[Fact]
+	public void SlaveSwitchesFollowTheirMasterAndTriggersAreSided() {
+		World.Start();
+		UniversalSwitch master = null, slave = null;
+		GameObject door = null, lamp = null;
+		Host.Build(() => {
+			master = Switch(Obj("Master", Vector3.zero), -1);
+			slave = Switch(Obj("Slave", Vector3.forward * 5), -1);
+			slave.slaveSwitch = slave.automaticReset = true;
+			door = Obj("Door", Vector3.zero);
+			slave.movers = new[] { new UniversalSwitch.Mover { moveObject = door, moveTarget = Obj("Up", Vector3.up * 4), duration = 0.2f } };
+			master.linkedSwitchs = new[] { slave };
+			// The lamp's switch plate faces +x: only activations from that side reach it.
+			Transform plate = Obj("Plate", Vector3.zero).transform;
+			plate.rotation = Quaternion.Euler(0, 0, -90);
+			lamp = Obj("Lamp", Vector3.zero);
+			master.triggerObjects = new[] { new UniversalSwitch.TriggerObject { triggerObjects = new[] { lamp }, objectTransform = plate, linkedToTriggerSwitches = new UniversalSwitch[0] } };
+		});
+		Host.Step();
+		slave.Activate(Vector3.zero);
+		Host.Step(5);
+		Assert.Equal(Vector3.zero, door.transform.position);
+		master.Activate(Vector3.left * 3);
+		Host.Step(5);
+		Assert.True(door.transform.position.y > 1 && lamp.activeSelf && master.triggerObjects[0].objectIsActive);
+		// The mover goes back home by itself.
+		Host.Run(1);
+		Assert.Equal(Vector3.zero, door.transform.position);
+		master.Activate(Vector3.right * 3);
+		Assert.False(master.triggerObjects[0].objectIsActive);
+		NoErrors();
+	}
 }

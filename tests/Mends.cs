@@ -76,6 +76,7 @@ public class Mends {
 			round |= GameLobby.debugPowerup == 9;
 		}
 		Assert.True(turn && round);
+		NoErrors();
 	}
 
 	[Fact]

@@ -1,5 +1,6 @@
 // Plain stand-in for Unity 4's physics: no gravity, no bounce. Colliders answer queries geometrically, rigidbodies move
-// by their velocity each fixed step, and overlaps starting, staying or ending send the collision and trigger messages.
+// by their velocity each fixed step, spring joints pull their connected bodies, and overlaps starting, staying or ending
+// send the collision and trigger messages.
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -151,6 +152,19 @@ namespace UnityEngine {
 		public Rigidbody connectedBody;
 		public Vector3 anchor, connectedAnchor;
 		public float spring = 2f, damper = 0.2f, minDistance, maxDistance, breakForce = Mathf.Infinity;
+		// Each fixed step the spring pulls the connected body toward the joint's anchor (and the joint's own body, if any,
+		// the other way): spring times the stretch beyond maxDistance, less damper times the closing speed.
+		internal void Pull() {
+			if (!connectedBody) return;
+			Rigidbody own = GetComponent<Rigidbody>();
+			Vector3 d = transform.TransformPoint(anchor) - connectedBody.transform.TransformPoint(connectedAnchor);
+			float stretch = d.magnitude - maxDistance;
+			if (stretch <= 0) return;
+			Vector3 dir = d.normalized, closing = connectedBody.velocity - (own != null ? own.velocity : Vector3.zero);
+			Vector3 force = dir * (spring * stretch - damper * Vector3.Dot(closing, dir));
+			connectedBody.AddForce(force);
+			if (own != null) own.AddForce(-force);
+		}
 	}
 
 	public static class Physics {
@@ -197,6 +211,8 @@ namespace UnityEngine {
 
 		internal static void Simulate(float dt) {
 			List<Collider> all = Colliders();
+			foreach (GameObject go in Host.Objects())
+				if (go.activeInHierarchy) foreach (Component c in go.components.ToArray()) if (c is SpringJoint && !c.destroyed) ((SpringJoint)c).Pull();
 			foreach (GameObject go in Host.Objects())
 				if (go.activeInHierarchy) { Rigidbody r = go.GetComponent<Rigidbody>(); if (r != null) r.Move(dt); }
 			Dictionary<long, KeyValuePair<Collider, Collider>> now = new Dictionary<long, KeyValuePair<Collider, Collider>>();
