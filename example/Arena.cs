@@ -95,8 +95,9 @@ public static partial class Scenes {
 			Obj("PowerUpSpawn", null, new Vector3(30, 1, 20)).tag = "PowerUpSpawn";
 			// Where a CPU player teleports itself out of danger.
 			Obj("SafeSpot", null, new Vector3(0, 1, 0)).tag = "SafeSpot";
-			// The project's layer matrix: the teleport shot passes through saucers, the saucer's hull does not claim crates.
-			Physics.IgnoreLayerCollision(LayerMask.NameToLayer("OnlyCollideMap"), player);
+			// The project's layer matrix: the teleport shot meets only the map and the death strips beyond its edges, and the
+			// saucer's hull does not claim crates.
+			for (int l = 0; l < 32; l++) if (l != map && l != holes) Physics.IgnoreLayerCollision(LayerMask.NameToLayer("OnlyCollideMap"), l);
 			Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Ignore Raycast"), crate);
 			GameObject death = Obj("DeathZone", null, Vector3.zero);
 			DeathController deathController = Add<DeathController>(death);

@@ -32,29 +32,46 @@ public class MousePrime : MonoBehaviour {
 	}
 
 	void Press () {
+		Transform pressed;
+		PlayerController player = Route(gamePrime, mainCamera, Input.mousePosition, out pressed);
+		if (player) {
+			aiming = player;
+			mouseStartPosition = Input.mousePosition;
+			player.mouseTracking = true;
+			player.Cocked(true);
+		}
+	}
+
+	/// <summary>
+	/// Sends a press at the screen point (a mouse press or a finger's, from TouchPrime) to what it hits,
+	/// and returns the human turn player whose saucer was pressed, if the press starts aiming.
+	/// </summary>
+	public static PlayerController Route (GamePrime gamePrime, Camera mainCamera, Vector3 screenPoint, out Transform hitTransform) {
+		hitTransform = null;
 		Camera rayCamera = mainCamera;
 		if (!gamePrime && CameraManager.instance) {
-			rayCamera = CameraManager.instance.ReturnRayCamera(Input.mousePosition);
+			rayCamera = CameraManager.instance.ReturnRayCamera(screenPoint);
 		}
 		if (!rayCamera) {
 			rayCamera = Camera.main;
 		}
 		if (!rayCamera) {
-			return;
+			return null;
 		}
 		RaycastHit hit;
-		bool hitSomething = Physics.Raycast(rayCamera.ScreenPointToRay(Input.mousePosition), out hit);
+		bool hitSomething = Physics.Raycast(rayCamera.ScreenPointToRay(screenPoint), out hit);
 
 		if (hitSomething) {
+			hitTransform = hit.collider.transform;
 			Button button = (Button)FindAbove(hit.collider.transform, typeof(Button));
 			if (button) {
 				button.Press();
-				return;
+				return null;
 			}
 			AdPlaneController adPlane = (AdPlaneController)FindAbove(hit.collider.transform, typeof(AdPlaneController));
 			if (adPlane) {
 				adPlane.Click(hit.point);
-				return;
+				return null;
 			}
 		}
 
@@ -62,13 +79,13 @@ public class MousePrime : MonoBehaviour {
 			if (hitSomething) {
 				SkinForwardAt(hit);
 			}
-			return;
+			return null;
 		}
 
 		// The input block is up while paused, while an ad shows and once the match is won: only
 		// buttons and the ad answer then.
 		if (gamePrime.inputBlock.activeSelf) {
-			return;
+			return null;
 		}
 
 		if (hitSomething) {
@@ -77,23 +94,20 @@ public class MousePrime : MonoBehaviour {
 				// With a ball in flight, pressing the saucer detonates it instead of aiming.
 				if (player.myCurrentCannonBall) {
 					player.Touched();
-					return;
+					return null;
 				}
-				aiming = player;
-				mouseStartPosition = Input.mousePosition;
-				player.mouseTracking = true;
-				player.Cocked(true);
-				return;
+				return player;
 			}
 			Holster holster = (Holster)FindAbove(hit.collider.transform, typeof(Holster));
 			if (holster && holster.hudController && !holster.hudController.playerController.ai) {
 				holster.hudController.EquipFromHolster(holster.holsterID);
-				return;
+				return null;
 			}
 		}
 
 		//anywhere else detonates
 		gamePrime.Touched();
+		return null;
 	}
 
 	void Release () {
@@ -114,7 +128,7 @@ public class MousePrime : MonoBehaviour {
 	/// <summary>
 	/// The human player whose "PlayerTouch" area was hit, if that player may start aiming now.
 	/// </summary>
-	PlayerController TurnPlayerAt (RaycastHit hit) {
+	static PlayerController TurnPlayerAt (RaycastHit hit) {
 		if (hit.collider.name != "PlayerTouch") {
 			return null;
 		}
@@ -138,7 +152,7 @@ public class MousePrime : MonoBehaviour {
 		return null;
 	}
 
-	void SkinForwardAt (RaycastHit hit) {
+	static void SkinForwardAt (RaycastHit hit) {
 		for (int i = 0; i < GameLobby.players.Length; i++) {
 			if (GameLobby.players[i] == null || !GameLobby.players[i].weeOne) {
 				continue;

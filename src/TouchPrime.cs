@@ -96,122 +96,12 @@ public class TouchPrime : MonoBehaviour {
 	}
 
 	void Press (int slot) {
-		Vector2 screenPoint = realTouch[slot].position;
-		Camera rayCamera = mainCamera;
-		if (!gamePrime && CameraManager.instance) {
-			rayCamera = CameraManager.instance.ReturnRayCamera(screenPoint);
+		PlayerController player = MousePrime.Route(gamePrime, mainCamera, realTouch[slot].position, out realTouch[slot].hit);
+		if (player) {
+			aiming[slot] = player;
+			realTouch[slot].cocked = true;
+			player.touchID = slot;
+			player.Cocked(true);
 		}
-		if (!rayCamera) {
-			rayCamera = Camera.main;
-		}
-		if (!rayCamera) {
-			return;
-		}
-		RaycastHit hit;
-		bool hitSomething = Physics.Raycast(rayCamera.ScreenPointToRay(screenPoint), out hit);
-
-		if (hitSomething) {
-			realTouch[slot].hit = hit.collider.transform;
-			Button button = (Button)FindAbove(hit.collider.transform, typeof(Button));
-			if (button) {
-				button.Press();
-				return;
-			}
-			AdPlaneController adPlane = (AdPlaneController)FindAbove(hit.collider.transform, typeof(AdPlaneController));
-			if (adPlane) {
-				adPlane.Click(hit.point);
-				return;
-			}
-		}
-
-		if (!gamePrime) {
-			if (hitSomething) {
-				SkinForwardAt(hit);
-			}
-			return;
-		}
-
-		// The input block is up while paused, while an ad shows and once the match is won: only
-		// buttons and the ad answer then.
-		if (gamePrime.inputBlock.activeSelf) {
-			return;
-		}
-
-		if (hitSomething) {
-			PlayerController player = TurnPlayerAt(hit);
-			if (player) {
-				// With a ball in flight, pressing the saucer detonates it instead of aiming.
-				if (player.myCurrentCannonBall) {
-					player.Touched();
-					return;
-				}
-				aiming[slot] = player;
-				realTouch[slot].cocked = true;
-				player.touchID = slot;
-				player.Cocked(true);
-				return;
-			}
-			Holster holster = (Holster)FindAbove(hit.collider.transform, typeof(Holster));
-			if (holster && holster.hudController && !holster.hudController.playerController.ai) {
-				holster.hudController.EquipFromHolster(holster.holsterID);
-				return;
-			}
-		}
-
-		//anywhere else detonates
-		gamePrime.Touched();
-	}
-
-	/// <summary>
-	/// The human player whose "PlayerTouch" area was hit, if that player may start aiming now.
-	/// </summary>
-	PlayerController TurnPlayerAt (RaycastHit hit) {
-		if (hit.collider.name != "PlayerTouch") {
-			return null;
-		}
-		for (int i = 0; i < GameLobby.players.Length; i++) {
-			Player player = GameLobby.players[i];
-			if (player == null || !player.active || !player.transform || !player.controller) {
-				continue;
-			}
-			if (hit.collider.transform.IsChildOf(player.transform)) {
-				PlayerController controller = player.controller;
-				if (controller.ai || controller.dead || controller.disabled || !controller.turn) {
-					return null;
-				}
-				// One pointer aims a saucer at a time.
-				if (controller.mouseTracking || controller.touchID != -1) {
-					return null;
-				}
-				return controller;
-			}
-		}
-		return null;
-	}
-
-	void SkinForwardAt (RaycastHit hit) {
-		for (int i = 0; i < GameLobby.players.Length; i++) {
-			if (GameLobby.players[i] == null || !GameLobby.players[i].weeOne) {
-				continue;
-			}
-			// The lobby player object is the WeeOne's parent.
-			Transform model = GameLobby.players[i].weeOne.transform.parent;
-			if (model && hit.collider.transform.IsChildOf(model)) {
-				GameLobby.instance.SkinForward(i);
-				return;
-			}
-		}
-	}
-
-	// Climbs from the hit collider, so a press on a child part reaches the component above it.
-	static Component FindAbove (Transform t, System.Type type) {
-		while (t) {
-			Component found = t.GetComponent(type);
-			if (found) {
-				return found;
-			}
-			t = t.parent;
-		}
-		return null;
 	}
 }

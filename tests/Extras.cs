@@ -1,4 +1,3 @@
-using System;
 using System.Globalization;
 using UnityEngine;
 using Xunit;
@@ -9,6 +8,8 @@ public class Extras {
 	static readonly string[] humanAndCpu = { "human", "cpu" }, twoHumans = { "human", "human" };
 	static PlayerController P(int i) { return GameLobby.players[i].controller; }
 	static bool Saw(string line) { return Host.output.Contains(line); }
+	static int Begun() { return Host.output.FindAll(l => l == "[text] Banner: BEGIN!").Count; }
+	static void Fall(int i) { P(i).transform.position = GameObject.Find("DeathZone/Hole2").transform.position; }
 	static void NoErrors() { Assert.DoesNotContain(Host.output, l => l.StartsWith("[error]")); }
 	static int TurnPlayer() { for (int i = 0; i < 4; i++) if (GameLobby.players[i].active && P(i).turn) return i; return -1; }
 	static int WaitTurn() { World.Until(() => TurnPlayer() != -1, 20); return TurnPlayer(); }
@@ -36,7 +37,7 @@ public class Extras {
 		PressNext();
 		Assert.True(Saw("[log] Chartboost interstitial shown at Default"));
 		Assert.Equal(After(first), Application.loadedLevelName);
-		World.Until(() => Saw("[text] Banner: BEGIN!"), 5);
+		World.Until(() => Begun() == 2, 5);
 		PressNext();
 		World.Type("wait 1");
 		GameObject plane = GameObject.Find("AdPlane(Clone)");
@@ -64,7 +65,7 @@ public class Extras {
 		Assert.True(Time.timeScale == 1 && !GameObject.Find("AdPlane(Clone)"));
 		Assert.False(Saw("[log] Chartboost interstitial shown at Default"));
 		GameLobby.showAds = false;
-		World.Until(() => Saw("[text] Banner: BEGIN!"), 5);
+		World.Until(() => Begun() == 2, 5);
 		PressNext();
 		Assert.Equal(After(After(first)), Application.loadedLevelName);
 		Assert.False(Saw("[log] Chartboost interstitial shown at Default") || GameObject.Find("AdPlane(Clone)"));
@@ -113,8 +114,8 @@ public class Extras {
 		int first = WaitTurn();
 		string[] names = GA.events.ConvertAll(e => e.eventName).ToArray();
 		Assert.Equal(new[] { "Started", "Players:Skin:0", "Settings:Realtime:False", "Settings:Evil_Crates:False", "Players:Count:1", "FirstTurn:" + first }, names);
-		Vector3 hole = GameObject.Find("DeathZone/Hole2").transform.position;
-		P(1).transform.position = hole;
+		Fall(1);
+		Vector3 hole = P(1).transform.position;
 		World.Until(() => GamePrime.instance.gameWon, 5);
 		GA_Event death = GA.events.Find(e => e.eventName == "Death:1");
 		Assert.True(Vector3.Distance(hole, death.position.Value) < 1);
@@ -129,7 +130,7 @@ public class Extras {
 		World.Match(humanAndCpu);
 		GameLobby.trackEvents = false;
 		int before = GA.events.Count;
-		P(1).transform.position = GameObject.Find("DeathZone/Hole2").transform.position;
+		Fall(1);
 		World.Until(() => GamePrime.instance.gameWon, 5);
 		Assert.True(GameLobby.players[1].dead && GA.events.Count == before);
 	}
@@ -157,8 +158,8 @@ public class Extras {
 		NoErrors();
 	}
 
-	// Music off silences the lobby at once and the match entirely (no music, nothing to pause); on again, the lobby music
-	// plays at once. Sounds play by name from the shipped clips; an unknown name is reported.
+	// Music turned on again in the lobby plays at once; off, the match has no music and nothing to pause. Sounds play by
+	// name from the shipped clips; an unknown name is reported.
 	[Fact]
 	public void MusicOffMeansNoMusicAndSoundsPlayByName() {
 		World.Match(humanAndCpu, "tap Music", "tap Music", "tap Music");
@@ -205,13 +206,13 @@ public class Extras {
 	[Fact]
 	public void SecondWinMovesTheCameraToTheWinner() {
 		World.Match(humanAndCpu);
-		for (int round = 1; round <= 2; round++) {
-			World.Until(() => Saw("[text] Banner: BEGIN!"), 5);
-			P(1).transform.position = GameObject.Find("DeathZone/Hole2").transform.position;
-			World.Until(() => GamePrime.instance.gameWon, 5);
-			if (round == 1) { Host.output.Clear(); World.Type("wait 3", "tap NextRound", "wait 0.5"); }
-		}
-		Assert.True(Saw("[text] Banner: RED WINS") && GameLobby.players[0].wins == 2);
+		Fall(1);
+		World.Until(() => GamePrime.instance.gameWon, 5);
+		World.Type("wait 3", "tap NextRound");
+		World.Until(() => Begun() == 2, 5);
+		Fall(1);
+		World.Until(() => GameLobby.players[0].wins == 2, 5);
+		Assert.Equal(2, Host.output.FindAll(l => l == "[text] Banner: RED WINS").Count);
 		World.Type("wait 1.2");
 		Assert.Equal(P(0).cameraWaypoint.position, Camera.main.transform.position);
 		Assert.Equal(45f, Camera.main.fieldOfView);

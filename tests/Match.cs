@@ -47,6 +47,18 @@ public class Match {
 	}
 
 	[Fact]
+	public void EmptySlotsBecomeCpuPlayersOfTheirOwnTeam() {
+		World.Start();
+		Host.Start("Menu");
+		Host.Run(1.2f);
+		GameLobby.players = new Player[4];
+		Application.LoadLevel("The Dice");
+		World.Until(() => Saw("[text] Banner: BEGIN!"), 5);
+		for (int i = 0; i < 4; i++) Assert.True(GameLobby.players[i].ai && GameLobby.players[i].team == i && P(i).aiController);
+		NoErrors();
+	}
+
+	[Fact]
 	public void HumanPressesAimsFiresAndDetonates() {
 		World.Match(twoHumans);
 		WaitTurn();

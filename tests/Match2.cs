@@ -147,4 +147,209 @@ public class Match2 {
 		Assert.True(P(o).turn || P(o).dead);
 		NoErrors();
 	}
+
+	// A plane with a crate from the game's own Next, with the hazard table as likely as it gets.
+	static PowerUp Plane(int turns) {
+		GamePrime.instance.turns = turns;
+		Crates().powerUpChance = 1;
+		Crates().chanceOfEnvironmental = 1;
+		Crates().Next();
+		return GamePrime.instance.powerUpBomber.powerUp.GetComponent<PowerUp>();
+	}
+
+	[Fact]
+	public void EachPickGivesHalfItsShareToTheOthers() {
+		Humans();
+		PowerUpPrime.PowerUpController[] table = Crates().powerUpController;
+		float[] before = System.Array.ConvertAll(table, c => c.percentage);
+		PowerUp crate = Plane(0);
+		int pick = Crates().lastSpawnedPowerUp;
+		Assert.Equal(table[pick].powerUpValue, crate.powerUpID);
+		float running = 0;
+		for (int i = 0; i < table.Length; i++) {
+			float share = before[pick] / 2;
+			Assert.Equal(i == pick ? before[i] - share : before[i] + share / (table.Length - 1), table[i].percentage, 4);
+			running += table[i].percentage;
+			Assert.Equal(i == table.Length - 1 ? 1 : running, table[i].cumulative, 4);
+		}
+	}
+
+	[Fact]
+	public void HazardCratesComeFromTurnThreeNeverTwiceInARowAndNotWhenCalm() {
+		Humans();
+		Assert.False(Plane(2).instantTrigger);
+		// Real time has them from the start.
+		GameLobby.realTime = true;
+		Assert.True(Plane(1).instantTrigger);
+		GameLobby.realTime = false;
+		Assert.False(Plane(3).instantTrigger);
+		PowerUp evil = Plane(3);
+		Assert.True(evil.instantTrigger && GamePrime.instance.powerUpBomber.evil && evil.transform.Find("Nuke(Clone)"));
+		Assert.Equal(0.1f, Crates().chanceOfEnvironmental);
+		GameLobby.disableEnvironmental = true;
+		Assert.NotNull(Plane(6).transform.Find("Crate(Clone)"));
+		Assert.Equal(3, Crates().normalCount);
+	}
+
+	// A hazard crate claimed by a player goes off at once instead of loading a holster.
+	static void Claim(int s, int hazard) {
+		PowerUp crate = Plane(3);
+		crate.transform.parent = null;
+		crate.transform.position = Vector3.zero;
+		crate.powerUpID = hazard;
+		crate.PickUp(P(s));
+		World.Type("wait 0.1");
+		Assert.True(Saw("[sound] Detonation") && !P(s).hudController.HasPowerUp());
+	}
+
+	[Fact]
+	public void EarthquakeShakesEveryoneInRange() {
+		int s = Humans();
+		Claim(s, 5);
+		Assert.True(Saw("[sound] sfx_Earthquake") && GamePrime.instance.cameraShake.enabled);
+		World.Type("wait 0.5");
+		Assert.True(P(0).rigidbody.velocity.magnitude > 1 && P(1).rigidbody.velocity.magnitude > 1);
+		Assert.False(GamePrime.instance.allEventsClosed);
+		NoErrors();
+	}
+
+	[Fact]
+	public void ShockwaveBlowsEveryoneAwayWithNoCredit() {
+		int s = Humans();
+		Claim(s, 9);
+		Assert.True(Saw("[sound] sfx_Shockwave"));
+		for (int i = 0; i < 2; i++) {
+			Assert.Equal(99, P(i).lastHit);
+			Assert.InRange(Vector3.Angle(P(i).rigidbody.velocity, Flat(P(i).transform.position)), 0f, 5f);
+		}
+		NoErrors();
+	}
+
+	[Fact]
+	public void RainOfFireDropsMeteorsForFiveSeconds() {
+		int s = Humans();
+		Claim(s, 7);
+		Assert.True(Saw("[sound] sfx_MeteorActivation"));
+		World.Type("wait 4.8");
+		Assert.NotNull(Object.FindObjectOfType(typeof(Meteor)));
+		Assert.True(Count("[sound] sfx_MeteorStrike") > 10);
+		World.Type("wait 10.5");
+		Assert.Null(Object.FindObjectOfType(typeof(Meteor)));
+		Assert.Contains(99, new[] { P(0).lastHit, P(1).lastHit });
+		NoErrors();
+	}
+
+	[Fact]
+	public void GiantBallRollsThroughTheRivalThenDiesASecondAfterItsDetonation() {
+		int s = Humans(), o = 1 - s;
+		Equip(s, 2);
+		Shoot(s, P(o).transform.position);
+		SmartBall ball = P(s).myCurrentCannonBall;
+		Assert.True(ball.gameObject.layer == 0 && ball.rigidbody.mass == 100 && ball.GetComponent<SphereCollider>().radius == 1);
+		// Its detonation keeps it rolling for a second more, through the rival, which it hits without a blast.
+		World.Type("wait 0.2", "tap Ground");
+		float detonated = Time.time;
+		World.Until(() => Saw("[sound] sfx_Bowling"), 1);
+		Assert.True(ball && P(s).turn && P(o).lastHit == s && P(s).lastHit == 99 && !Saw("[sound] Detonation"));
+		World.Until(() => !ball, 1);
+		Assert.InRange(Time.time - detonated, 0.97f, 1.01f);
+		Assert.False(P(s).turn);
+		NoErrors();
+	}
+
+	[Fact]
+	public void TeleportShotPassesThroughPlayersAndCarriesTheShooterWhereItGoesOff() {
+		int s = Humans(), o = 1 - s;
+		Equip(s, 4);
+		Vector3 beyond = P(o).transform.position + (P(o).transform.position - P(s).transform.position).normalized * 5;
+		ShootAndDetonate(s, beyond, 1);
+		Assert.True(Saw("[sound] sfx_Teleport") && !Saw("[sound] sfx_Hit_4"));
+		World.Type("wait 0.2");
+		// The rival beside the landing spot is blown away; the shooter comes down 10 units above it.
+		Assert.Equal(s, P(o).lastHit);
+		Assert.True((Flat(P(s).transform.position) - Flat(beyond)).magnitude < 2 && P(s).transform.position.y > 10);
+		NoErrors();
+	}
+
+	[Fact]
+	public void PlungerShieldsTheShooterAndReelsTheRivalInToTheCannon() {
+		int s = Humans(), o = 1 - s;
+		Equip(s, 6);
+		Shoot(s, P(o).transform.position);
+		Assert.True(Saw("[sound] Shield") && P(s).immovable && P(s).rigidbody.isKinematic && P(s).hookedPlayer);
+		Vector3 start = P(o).transform.position;
+		World.Until(() => !P(s).myCurrentCannonBall, 5);
+		Assert.True(Saw("[sound] sfx_Plunger") && (P(o).transform.position - start).magnitude > 40);
+		Assert.InRange((P(o).transform.position - P(s).cannonTip.position).magnitude, 0f, 3f);
+		// Half a second after the hook lets go the shield drops.
+		World.Type("wait 0.6");
+		Assert.False(P(s).immovable || P(s).rigidbody.isKinematic || P(s).turn);
+		NoErrors();
+	}
+
+	[Fact]
+	public void HairDryerBlowsTheRivalInFrontAwayUntilDetonated() {
+		int s = Humans(), o = 1 - s;
+		Equip(s, 8);
+		Vector3 ahead = Flat(P(o).transform.position - P(s).transform.position).normalized;
+		P(o).transform.position = P(s).transform.position + ahead * 6;
+		Shoot(s, P(o).transform.position);
+		World.Type("wait 0.5");
+		Assert.InRange(Vector3.Angle(P(o).rigidbody.velocity, ahead), 0f, 5f);
+		Assert.True(P(o).rigidbody.velocity.magnitude > 5 && Object.FindObjectOfType(typeof(Hairdryer)));
+		World.Type("tap Ground", "wait 0.1");
+		Assert.True(!Object.FindObjectOfType(typeof(Hairdryer)) && !P(s).myCurrentCannonBall && !P(s).turn);
+		NoErrors();
+	}
+
+	[Fact]
+	public void CpuDrawsItsPickByWeightAndScoresNeitherItselfNorTheDead() {
+		World.Match(new[] { "human", "cpu" });
+		AIController ai = P(1).aiController;
+		ai.decisionMatrix = new List<AIController.DecisionMatrix> { new AIController.DecisionMatrix { score = 2 }, new AIController.DecisionMatrix(), new AIController.DecisionMatrix { score = 6 } };
+		int[] picks = new int[3];
+		for (int i = 0; i < 2000; i++) picks[ai.CalculateDecision()]++;
+		Assert.Equal(0, picks[1]);
+		Assert.InRange(picks[2] / (float)picks[0], 2.6f, 3.4f);
+		ai.decisionMatrix.Clear();
+		ai.DecisionSetup(1, 0, -1);
+		GameLobby.players[0].dead = true;
+		ai.DecisionSetup(0, 0, -1);
+		Assert.Empty(ai.decisionMatrix);
+	}
+
+	[Fact]
+	public void PartyDealsAPowerUpOnEachTurnAndNoPlaneFlies() {
+		World.Match(new[] { "human", "human" }, "tap PowerUpParty");
+		World.Until(() => TurnPlayer() != -1, 10);
+		for (int turn = 0; turn < 3; turn++) {
+			int s = TurnPlayer();
+			Assert.Contains(P(s).equipedPowerUp, GameLobby.validPowerUps);
+			Assert.Equal(P(s).equipedPowerUp != 0, (bool)P(s).projectileDisplay);
+			Crates().powerUpChance = 1;
+			Crates().Next();
+			Assert.Null(GamePrime.instance.powerUpBomber);
+			Shoot(s, P(s).transform.position * 3);
+			World.Until(() => TurnPlayer() == 1 - s, 10);
+		}
+		Assert.True(Saw("[sound] sfx_Load"));
+		// A claimed crate only sounds.
+		P(0).LoadPowerUp(1, Vector3.zero, Quaternion.identity);
+		Assert.True(Saw("[sound] sfx_PowerUp") && !P(0).hudController.HasPowerUp());
+		NoErrors();
+	}
+
+	[Fact]
+	public void FullHolstersLoseAFourthCrateAndAnEmptyOneEquipsNothing() {
+		int s = Humans();
+		World.Type("tap hud" + s + "/Panel0/Holster0", "wait 1");
+		Assert.False(Saw("[sound] sfx_Load"));
+		for (int i = 0; i < 3; i++) Assert.True(P(s).hudController.LoadHolster(1, Vector3.zero, Quaternion.identity));
+		Assert.Equal(-1, P(s).hudController.OpenHolster());
+		Plane(0).PickUp(P(s));
+		World.Type("wait 0.1");
+		Assert.False(Saw("[sound] sfx_PowerUp"));
+		Assert.All(P(s).hudController.holsters, h => Assert.Equal(1, h.powerUp));
+		NoErrors();
+	}
 }
