@@ -206,8 +206,9 @@ public class Match2 {
 	public void EarthquakeShakesEveryoneInRange() {
 		int s = Humans();
 		Claim(s, 5);
-		Assert.True(Saw("[sound] sfx_Earthquake") && GamePrime.instance.cameraShake.enabled);
+		Assert.True(Saw("[sound] sfx_Earthquake"));
 		World.Type("wait 0.5");
+		Assert.NotEqual(new Vector3(0, 100, 0), Camera.main.transform.position);
 		Assert.True(P(0).rigidbody.velocity.magnitude > 1 && P(1).rigidbody.velocity.magnitude > 1);
 		Assert.False(GamePrime.instance.allEventsClosed);
 		NoErrors();
