@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static World;
 
 // Jobs 21-25: the arena mechanics of The Dice, Boom Sumo, Plate Tectonics, Crumbling Floor and Fall In The Hole, their
 // objects built on the arena scene of a match launched from the lobby by two human players (RED and GREEN), and the
@@ -20,7 +21,6 @@ public class Arenas1 {
 		World.Type("tap Play");
 		World.Until(() => Host.output.Contains("[text] Banner: BEGIN!"), 10);
 	}
-	static int Count(string line) { return Host.output.Count(l => l == line); }
 	// Runs frames until the line has been printed n times in all.
 	static void Until(string line, int n) { World.Until(() => Count(line) >= n, 30); }
 	// A map object, kept where GamePrime keeps the map: under the GamePrime object.
@@ -32,7 +32,6 @@ public class Arenas1 {
 	}
 	static BoxCollider Box(GameObject go, Vector3 size) { BoxCollider b = go.AddComponent<BoxCollider>(); b.size = size; return b; }
 	static Rigidbody Body(int player) { return GameLobby.players[player].controller.rigidbody; }
-	static void NoErrors() { Assert.DoesNotContain(Host.output, l => l.StartsWith("[error]")); }
 
 	[Fact]
 	public void TheDiceScrollsItsTextures() {

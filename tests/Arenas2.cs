@@ -1,15 +1,11 @@
 using System.Globalization;
 using UnityEngine;
 using Xunit;
+using static World;
 
 // Jobs 26-30: the map objects are built inside a running match of the start's arena scene and driven by the game's own
 // turns, shots, blasts and contacts; then the rules those mechanics rest on.
 public class Arenas2 {
-	static PlayerController P(int i) { return GameLobby.players[i].controller; }
-	static bool Saw(string line) { return Host.output.Contains(line); }
-	static int Count(string line) { return Host.output.FindAll(l => l == line).Count; }
-	static void NoErrors() { Assert.DoesNotContain(Host.output, l => l.StartsWith("[error]")); }
-	static int TurnPlayer() { for (int i = 0; i < 4; i++) if (GameLobby.players[i].active && P(i).turn) return i; return -1; }
 	// Two humans; returns the player whose turn it is.
 	static int Match() {
 		World.Match(new[] { "human", "human" });
@@ -46,11 +42,6 @@ public class Arenas2 {
 		return p.AddComponent<Puck>();
 	}
 	static Vector3 Flat(Vector3 v) { v.y = 0; return v.normalized; }
-	// The shooter presses its saucer and drags away from the target: the release fires at it.
-	static void Shoot(int shooter, Vector3 target) {
-		Vector3 d = (Camera.main.WorldToScreenPoint(P(shooter).transform.position) - Camera.main.WorldToScreenPoint(target)).normalized * 150;
-		World.Type("press Player" + shooter + "/PlayerTouch", string.Format(CultureInfo.InvariantCulture, "drag {0} {1}", d.x, d.y), "release");
-	}
 	// A tap detonates the ball once it is within reach of the point.
 	static void DetonateAt(int shooter, Vector3 point, float reach) {
 		SmartBall ball = P(shooter).myCurrentCannonBall;
@@ -63,7 +54,6 @@ public class Arenas2 {
 		Shoot(TurnPlayer(), P(TurnPlayer()).transform.position * 2);
 		World.Until(() => Count("[sound] sfx_TurnBegin") > turns && TurnPlayer() != -1, 15);
 	}
-	static void Fall(int i) { P(i).transform.position = GameObject.Find("DeathZone/Hole2").transform.position; }
 
 	[Fact]
 	public void TimeBattleHandTurnsToTheNextHoleAndAHoleOpensEachTurn() {

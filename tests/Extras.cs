@@ -1,23 +1,14 @@
 using System.Globalization;
 using UnityEngine;
 using Xunit;
+using static World;
 
 // Jobs 16-20: the tutorial, ads between maps, analytics, music and sound, cameras and effects, run from the start on
 // typed input, and the rules they rest on.
 public class Extras {
 	static readonly string[] humanAndCpu = { "human", "cpu" }, twoHumans = { "human", "human" };
-	static PlayerController P(int i) { return GameLobby.players[i].controller; }
-	static bool Saw(string line) { return Host.output.Contains(line); }
 	static int Begun() { return Host.output.FindAll(l => l == "[text] Banner: BEGIN!").Count; }
-	static void Fall(int i) { P(i).transform.position = GameObject.Find("DeathZone/Hole2").transform.position; }
-	static void NoErrors() { Assert.DoesNotContain(Host.output, l => l.StartsWith("[error]")); }
-	static int TurnPlayer() { for (int i = 0; i < 4; i++) if (GameLobby.players[i].active && P(i).turn) return i; return -1; }
 	static int WaitTurn() { World.Until(() => TurnPlayer() != -1, 20); return TurnPlayer(); }
-	// The player presses its saucer and drags away from the target, so the release fires at it.
-	static void Aim(int shooter, Vector3 target) {
-		Vector3 d = (Camera.main.WorldToScreenPoint(P(shooter).transform.position) - Camera.main.WorldToScreenPoint(target)).normalized * 150;
-		World.Type("press Player" + shooter + "/PlayerTouch", string.Format(CultureInfo.InvariantCulture, "drag {0} {1}", d.x, d.y));
-	}
 	// The scene GotoNextMap loads after the given one: the next available map, wrapping round.
 	static string After(string scene) {
 		int[] levels = GameLobby.ValidLevels();

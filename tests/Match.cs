@@ -1,23 +1,12 @@
 using System.Globalization;
 using UnityEngine;
 using Xunit;
+using static World;
 
 // Jobs 7-10 and 15: the match, run from the start on typed input, and the rules they rest on.
 public class Match {
 	static readonly string[] humanAndCpu = { "human", "cpu" }, twoHumans = { "human", "human" };
-	static PlayerController P(int i) { return GameLobby.players[i].controller; }
-	static bool Saw(string line) { return Host.output.Contains(line); }
-	static int Count(string line) { return Host.output.FindAll(l => l == line).Count; }
-	static void NoErrors() { Assert.DoesNotContain(Host.output, l => l.StartsWith("[error]")); }
-	static int TurnPlayer() { for (int i = 0; i < 4; i++) if (GameLobby.players[i].active && P(i).turn) return i; return -1; }
 	static void WaitTurn() { World.Until(() => TurnPlayer() != -1, 20); }
-	static Vector3 Screen(Vector3 world) { return Camera.main.WorldToScreenPoint(world); }
-	// The player presses its saucer and drags away from the target: the release fires at it.
-	static void Aim(int shooter, Vector3 target) {
-		Vector3 d = (Screen(P(shooter).transform.position) - Screen(target)).normalized * 150;
-		World.Type("press Player" + shooter + "/PlayerTouch", string.Format(CultureInfo.InvariantCulture, "drag {0} {1}", d.x, d.y));
-	}
-	static void Shoot(int shooter, Vector3 target) { Aim(shooter, target); World.Type("release"); }
 	// The turn player fires off the arena; returns when the next turn has begun.
 	static void PassTurn() {
 		int turns = Count("[sound] sfx_TurnBegin");
@@ -29,7 +18,6 @@ public class Match {
 		Shoot(shooter, P(target).transform.position);
 		World.Until(() => P(target).dead, 5);
 	}
-	static void Fall(int i) { P(i).transform.position = GameObject.Find("DeathZone/Hole2").transform.position; }
 
 	[Fact]
 	public void MatchStartSpawnsPlayersLandsThemAndBegins() {
@@ -85,7 +73,7 @@ public class Match {
 		World.Match(twoHumans);
 		WaitTurn();
 		int s = TurnPlayer();
-		Vector3 d = Screen(P(s).transform.position) - Screen(P(1 - s).transform.position);
+		Vector3 d = Camera.main.WorldToScreenPoint(P(s).transform.position) - Camera.main.WorldToScreenPoint(P(1 - s).transform.position);
 		World.Type("touch 0 press Player" + s + "/PlayerTouch", string.Format(CultureInfo.InvariantCulture, "touch 0 drag {0} {1}", d.x / 2, d.y / 2));
 		// A second finger on the saucer being aimed does not take it over.
 		World.Type("touch 1 press Player" + s + "/PlayerTouch");

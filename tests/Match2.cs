@@ -2,15 +2,11 @@ using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 using Xunit;
+using static World;
 
 // Jobs 11-14: CPU players, real-time mode, crates and holsters, power-up shots, run from the start, and the rules they
 // rest on.
 public class Match2 {
-	static PlayerController P(int i) { return GameLobby.players[i].controller; }
-	static bool Saw(string line) { return Host.output.Contains(line); }
-	static int Count(string line) { return Host.output.FindAll(l => l == line).Count; }
-	static void NoErrors() { Assert.DoesNotContain(Host.output, l => l.StartsWith("[error]")); }
-	static int TurnPlayer() { for (int i = 0; i < 4; i++) if (GameLobby.players[i].active && P(i).turn) return i; return -1; }
 	static PowerUpPrime Crates() { return GamePrime.instance.powerUpPrime; }
 	static Vector3 Flat(Vector3 v) { return new Vector3(v.x, 0, v.z); }
 	// Two humans; returns the player whose turn it is.
@@ -18,11 +14,6 @@ public class Match2 {
 		World.Match(new[] { "human", "human" });
 		World.Until(() => TurnPlayer() != -1, 10);
 		return TurnPlayer();
-	}
-	// The player presses its saucer, drags away from the target and lets go: the shot flies at it.
-	static void Shoot(int s, Vector3 target) {
-		Vector3 d = (Camera.main.WorldToScreenPoint(P(s).transform.position) - Camera.main.WorldToScreenPoint(target)).normalized * 150;
-		World.Type("press Player" + s + "/PlayerTouch", string.Format(CultureInfo.InvariantCulture, "drag {0} {1}", d.x, d.y), "release");
 	}
 	// ... and taps to detonate once the shot is within the given distance of the target.
 	static void ShootAndDetonate(int s, Vector3 target, float near) {

@@ -1,11 +1,10 @@
 using UnityEngine;
 using Xunit;
+using static World;
 
 // The joins and slips of issue 4, each through the game's own code: in the start's scenes where they belong to the
 // lobby or a match, on map objects built on the stand-in where they belong to a map.
 public class Mends {
-	static PlayerController P(int i) { return GameLobby.players[i].controller; }
-	static void NoErrors() { Assert.DoesNotContain(Host.output, l => l.StartsWith("[error]")); }
 
 	[Fact]
 	public void TeamPartyTurnsTheShuttles() {

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Reflection;
 using UnityEngine;
+using Xunit;
 
 // Starts each test from an empty world, with the start's scenes registered.
 public static class World {
@@ -39,6 +41,19 @@ public static class World {
 	public static void Until(Func<bool> done, float seconds) {
 		for (float t = 0; t < seconds && !done(); t += Host.frameDuration) Host.Step();
 	}
+
+	public static PlayerController P(int i) { return GameLobby.players[i].controller; }
+	public static bool Saw(string line) { return Host.output.Contains(line); }
+	public static int Count(string line) { return Host.output.FindAll(l => l == line).Count; }
+	public static void NoErrors() { Assert.DoesNotContain(Host.output, l => l.StartsWith("[error]")); }
+	public static int TurnPlayer() { for (int i = 0; i < 4; i++) if (GameLobby.players[i].active && P(i).turn) return i; return -1; }
+	public static void Fall(int i) { P(i).transform.position = GameObject.Find("DeathZone/Hole2").transform.position; }
+	// The player presses its saucer and drags away from the target: the release fires at it.
+	public static void Aim(int shooter, Vector3 target) {
+		Vector3 d = (Camera.main.WorldToScreenPoint(P(shooter).transform.position) - Camera.main.WorldToScreenPoint(target)).normalized * 150;
+		Type("press Player" + shooter + "/PlayerTouch", string.Format(CultureInfo.InvariantCulture, "drag {0} {1}", d.x, d.y));
+	}
+	public static void Shoot(int shooter, Vector3 target) { Aim(shooter, target); Type("release"); }
 
 	// The game keeps its state in static fields (players, settings, instances): they go back to the values a fresh
 	// process has, noted before the first test.
