@@ -59,10 +59,14 @@ public class Arenas1 {
 		Play("BoomSumo");
 		GameObject[] doors = new GameObject[2], holes = new GameObject[2];
 		Vector3[] at = { Body(0).position, Body(1).position };
+		Renderer lava = null;
 		Host.Build(() => {
 			GameObject map = Part("BoomSumo", Vector3.zero);
 			BoomSumo sumo = map.AddComponent<BoomSumo>();
-			sumo.lavaMaterial = new Renderer[0];
+			lava = map.AddComponent<MeshRenderer>();
+			sumo.lavaMaterial = new[] { lava };
+			sumo.uvAnimationRate = new[] { new Vector2(0.5f, 0) };
+			sumo.uvOffset = new Vector2[1];
 			sumo.boomDoors = new BoomDoor[2];
 			for (int i = 0; i < 2; i++) {
 				// The door touches the player's side (x + 1.4) and opens by rising 10 units.
@@ -91,6 +95,8 @@ public class Arenas1 {
 		Assert.Equal(2, Count("[sound] DoorsClose"));
 		Assert.True(holes[0].activeSelf && !holes[1].activeSelf);
 		Assert.Equal(at[1].y, doors[1].transform.position.y, 2);
+		// The lava flows all the while.
+		Assert.True(lava.material.mainTextureOffset.x > 0);
 		NoErrors();
 	}
 

@@ -48,12 +48,6 @@ public class Arenas2 {
 		World.Until(() => (ball.transform.position - point).magnitude < reach, 3);
 		World.Type("tap Ground");
 	}
-	// The turn player fires off the arena; returns when the next turn has begun.
-	static void PassTurn() {
-		int turns = Count("[sound] sfx_TurnBegin");
-		Shoot(TurnPlayer(), P(TurnPlayer()).transform.position * 2);
-		World.Until(() => Count("[sound] sfx_TurnBegin") > turns && TurnPlayer() != -1, 15);
-	}
 
 	[Fact]
 	public void TimeBattleHandTurnsToTheNextHoleAndAHoleOpensEachTurn() {
@@ -247,6 +241,7 @@ public class Arenas2 {
 		int s = Match(), o = 1 - s;
 		// One meteor: the rain of fire is over before a second one is due.
 		GamePrime.instance.powerUpPrime.hellfireAmount = 2;
+		GamePrime.instance.powerUpPrime.hellfireDuration = 1;
 		GamePrime.instance.powerUpPrime.Hellfire();
 		Meteor meteor = (Meteor)Object.FindObjectOfType(typeof(Meteor));
 		Host.Step();

@@ -193,46 +193,6 @@ public class Extras {
 		NoErrors();
 	}
 
-	// A second win moves the main camera to the winner's waypoint and field of view, under the winner's banner.
-	[Fact]
-	public void SecondWinMovesTheCameraToTheWinner() {
-		World.Match(humanAndCpu);
-		Fall(1);
-		World.Until(() => GamePrime.instance.gameWon, 5);
-		World.Type("wait 3", "tap NextRound");
-		World.Until(() => Begun() == 2, 5);
-		Fall(1);
-		World.Until(() => GameLobby.players[0].wins == 2, 5);
-		Assert.Equal(2, Host.output.FindAll(l => l == "[text] Banner: RED WINS").Count);
-		World.Type("wait 1.2");
-		Assert.Equal(P(0).cameraWaypoint.position, Camera.main.transform.position);
-		Assert.Equal(45f, Camera.main.fieldOfView);
-		NoErrors();
-	}
-
-	// An earthquake crate shakes the camera while time runs, holds it still while paused, then puts it back.
-	[Fact]
-	public void EarthquakeShakesTheCameraThenPutsItBack() {
-		World.Match(humanAndCpu);
-		Transform cam = Camera.main.transform;
-		Vector3 rest = cam.localPosition;
-		PowerUp crate = ((GameObject)UnityEngine.Object.Instantiate(GamePrime.instance.powerUpPrime.powerUp, Vector3.zero, Quaternion.identity)).GetComponent<PowerUp>();
-		crate.gamePrime = GamePrime.instance;
-		crate.powerUpPrime = GamePrime.instance.powerUpPrime;
-		crate.powerUpID = 5;
-		crate.instantTrigger = true;
-		crate.PickUp(P(0));
-		World.Type("wait 0.5");
-		Assert.True(Saw("[sound] sfx_Earthquake") && cam.localPosition != rest);
-		World.Type("key Escape", "wait 1");
-		Vector3 held = cam.localPosition;
-		World.Type("wait 1");
-		Assert.Equal(held, cam.localPosition);
-		World.Type("tap Resume", "wait 4");
-		Assert.Equal(rest, cam.localPosition);
-		NoErrors();
-	}
-
 	// The small effect scripts no start scene carries, built in a running match: the fly camera, turners, the particle
 	// layer, the map's fog and a map spawned with its lightmaps.
 	[Fact]

@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static World;
 
 // Jobs 2-6: the lobby, run from the start on typed input, and the rules they rest on.
 public class Lobby {
@@ -16,13 +17,10 @@ public class Lobby {
 		Host.Start("Menu");
 		Host.Run(1.2f);
 	}
-	static void Type(params string[] lines) { foreach (string line in lines) Program.Command(line); }
-	static bool Saw(string line) { return Host.output.Contains(line); }
 	static Player P(int i) { return GameLobby.players[i]; }
 	static MapData Map(string name) { return GameData.gd.maps.First(m => m.mapName == name); }
 	// Browses with Forward to the map, as a player would.
 	static void BrowseTo(string name) { for (int i = 0; i < 9 && GameData.gd.maps[GameLobby.instance.mapID].mapName != name; i++) Type("tap Forward"); }
-	static void NoErrors() { Assert.DoesNotContain(Host.output, l => l.StartsWith("[error]")); }
 
 	[Fact]
 	public void PlayersJoinLeaveSwitchSkinAndCpuLevel() {

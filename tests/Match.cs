@@ -7,12 +7,6 @@ using static World;
 public class Match {
 	static readonly string[] humanAndCpu = { "human", "cpu" }, twoHumans = { "human", "human" };
 	static void WaitTurn() { World.Until(() => TurnPlayer() != -1, 20); }
-	// The turn player fires off the arena; returns when the next turn has begun.
-	static void PassTurn() {
-		int turns = Count("[sound] sfx_TurnBegin");
-		Shoot(TurnPlayer(), P(TurnPlayer()).transform.position * 2);
-		World.Until(() => Count("[sound] sfx_TurnBegin") > turns && TurnPlayer() != -1, 15);
-	}
 	// The shooter hits the other player, who slides off the arena.
 	static void KnockOff(int shooter, int target) {
 		Shoot(shooter, P(target).transform.position);
@@ -164,6 +158,9 @@ public class Match {
 		World.Type("wait 4");
 		Assert.True(GameLobby.players[s].wins == 2 && Saw("[animation] WeeOne: Cheer") && Saw("[sound] sfx_UltraWin"));
 		Assert.True(Count("[sound] sfx_Firework") >= 3 && GamePrime.instance.hudPrime.menuDisplayed);
+		// The camera has moved to the winner.
+		Assert.True(Vector3.Distance(P(s).cameraWaypoint.position, Camera.main.transform.position) < 0.01f);
+		Assert.Equal(45f, Camera.main.fieldOfView);
 		World.Type("tap PauseMenu/Quit", "wait 0.5");
 		Assert.True(Saw("[scene] __GameLobby") && GameLobby.players[s].wins == 0);
 		NoErrors();

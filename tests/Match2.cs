@@ -198,10 +198,19 @@ public class Match2 {
 		int s = Humans();
 		Claim(s, 5);
 		Assert.True(Saw("[sound] sfx_Earthquake"));
+		Transform cam = Camera.main.transform;
+		Vector3 rest = new Vector3(0, 140, 0);
 		World.Type("wait 0.5");
-		Assert.NotEqual(new Vector3(0, 100, 0), Camera.main.transform.position);
+		Assert.NotEqual(rest, cam.localPosition);
 		Assert.True(P(0).rigidbody.velocity.magnitude > 1 && P(1).rigidbody.velocity.magnitude > 1);
 		Assert.False(GamePrime.instance.allEventsClosed);
+		// A pause holds the camera where it is; the shake ends where it began.
+		World.Type("key Escape", "wait 1");
+		Vector3 held = cam.localPosition;
+		World.Type("wait 1");
+		Assert.Equal(held, cam.localPosition);
+		World.Type("tap Resume", "wait 4");
+		Assert.Equal(rest, cam.localPosition);
 		NoErrors();
 	}
 

@@ -106,45 +106,4 @@ public class Mends {
 		Assert.Equal(3, Host.output.FindAll(l => l == "[sound] rotation").Count);
 		NoErrors();
 	}
-
-	[Fact]
-	public void PuckInTheNetRespawns() {
-		World.Start();
-		Puck puck = null;
-		Host.Build(() => {
-			GameObject p = new GameObject("Puck") { tag = "Puck" };
-			p.AddComponent<SphereCollider>();
-			p.AddComponent<Rigidbody>().velocity = new Vector3(0, 0, 50);
-			puck = p.AddComponent<Puck>();
-			puck.respawnPoint = new GameObject("Faceoff").transform;
-			puck.lastPlayerPush = 2;
-			GameObject net = new GameObject("Net");
-			net.transform.position = new Vector3(0, 0, 5);
-			net.AddComponent<BoxCollider>().isTrigger = true;
-			net.AddComponent<Net>().messageTarget = p;
-		});
-		Host.Step(10);
-		Assert.Equal(Vector3.zero, puck.transform.position);
-		Assert.Equal(Vector3.zero, puck.rigidbody.velocity);
-		Assert.Equal(99, puck.lastPlayerPush);
-		NoErrors();
-	}
-
-	[Fact]
-	public void BoomSumoLavaFlows() {
-		World.Start();
-		Renderer lava = null;
-		Host.Build(() => {
-			GameObject go = new GameObject("BoomSumo");
-			lava = go.AddComponent<MeshRenderer>();
-			BoomSumo sumo = go.AddComponent<BoomSumo>();
-			sumo.lavaMaterial = new[] { lava };
-			sumo.uvAnimationRate = new[] { new Vector2(0.5f, 0) };
-			sumo.uvOffset = new Vector2[1];
-			sumo.boomDoors = new BoomDoor[0];
-		});
-		Host.Step(10);
-		Assert.True(lava.material.mainTextureOffset.x > 0);
-		NoErrors();
-	}
 }

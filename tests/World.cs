@@ -54,6 +54,12 @@ public static class World {
 		Type("press Player" + shooter + "/PlayerTouch", string.Format(CultureInfo.InvariantCulture, "drag {0} {1}", d.x, d.y));
 	}
 	public static void Shoot(int shooter, Vector3 target) { Aim(shooter, target); Type("release"); }
+	// The turn player fires off the arena; returns when the next turn has begun.
+	public static void PassTurn() {
+		int turns = Count("[sound] sfx_TurnBegin");
+		Shoot(TurnPlayer(), P(TurnPlayer()).transform.position * 2);
+		Until(() => Count("[sound] sfx_TurnBegin") > turns && TurnPlayer() != -1, 15);
+	}
 
 	// The game keeps its state in static fields (players, settings, instances): they go back to the values a fresh
 	// process has, noted before the first test.

@@ -61,9 +61,6 @@ namespace ChartboostSDK {
 	}
 
 	public enum CBImpressionError {
-		Internal,
-		InternetUnavailable,
-		NetworkFailure,
 		NoAdFound
 	}
 }

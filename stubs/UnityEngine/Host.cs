@@ -106,7 +106,6 @@ namespace UnityEngine {
 			foreach (GameObject go in objects.ToArray())
 				if (!go.destroyed && !go.prefab && !go.keep && go.transform.parent == null) DestroyNow(go);
 			loadedScene = name;
-			Time.levelLoadTime = Time.time;
 			Print("[scene] " + name);
 			Build(build);
 			if (onLoad != null) onLoad(name);
@@ -145,7 +144,7 @@ namespace UnityEngine {
 					MonoBehaviour m = b as MonoBehaviour;
 					if (m == null) continue;
 					if (m.awoken) Message(m, "OnDisable", null);
-					if (!m.go.activeInHierarchy) StopCoroutines(m, null, null);
+					if (!m.go.activeInHierarchy) StopCoroutines(m);
 				}
 			foreach (Component c in go.GetComponentsInChildren(typeof(MonoBehaviour), true)) {
 				MonoBehaviour m = (MonoBehaviour)c;
@@ -155,7 +154,7 @@ namespace UnityEngine {
 			}
 		}
 
-		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation) {
+		internal static Object Clone(Object original, Vector3 position, Quaternion rotation) {
 			if (original is Component) return Clone(((Component)original).gameObject, position, rotation) is GameObject g ? g.GetComponent(original.GetType()) : null;
 			if (!(original is GameObject)) return original;
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
@@ -167,7 +166,7 @@ namespace UnityEngine {
 				copy.name = original.name + "(Clone)";
 				foreach (KeyValuePair<Object, Object> pair in map)
 					if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
-				if (position.HasValue) { copy.transform.position = position.Value; copy.transform.rotation = rotation.Value; }
+				copy.transform.position = position; copy.transform.rotation = rotation;
 			}
 			finally {
 				List<MonoBehaviour> made = pendingAwake;
@@ -196,7 +195,7 @@ namespace UnityEngine {
 			foreach (Component c in go.components) ComponentAdded(c);
 			return go;
 		}
-		// Copies what Unity serializes: public and [SerializeField] fields of scripts, all fields of engine components.
+		// Copies what Unity serializes: public fields of scripts, all fields of engine components.
 		static void CopyFields(Object from, Object to, Dictionary<Object, Object> map) {
 			for (Type t = from.GetType(); t != typeof(Component) && t != typeof(MonoBehaviour); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -205,7 +204,7 @@ namespace UnityEngine {
 		}
 		static bool Serialized(FieldInfo f, bool script) {
 			if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || f.DeclaringType == typeof(Behaviour)) return false;
-			return !script || f.IsPublic || f.IsDefined(typeof(SerializeField), false);
+			return !script || f.IsPublic;
 		}
 		static object CopyValue(object v, Dictionary<Object, Object> map) {
 			if (v == null || v is string || v.GetType().IsValueType) return v;
@@ -259,7 +258,7 @@ namespace UnityEngine {
 		static void Forget(Component c) {
 			c.destroyed = true;
 			c.go.components.Remove(c);
-			if (c is MonoBehaviour) { behaviours.Remove((MonoBehaviour)c); StopCoroutines((MonoBehaviour)c, null, null); }
+			if (c is MonoBehaviour) { behaviours.Remove((MonoBehaviour)c); StopCoroutines((MonoBehaviour)c); }
 			if (c is Collider || c is Rigidbody) Physics.Forget(c);
 		}
 
@@ -278,7 +277,7 @@ namespace UnityEngine {
 		internal static object Call(MonoBehaviour target, MethodInfo m, object[] args) {
 			try {
 				object result = m.Invoke(target, args);
-				if (result is IEnumerator) StartCoroutine(target, (IEnumerator)result, m.Name);
+				if (result is IEnumerator) StartCoroutine(target, (IEnumerator)result);
 				return result;
 			}
 			catch (TargetInvocationException e) {
@@ -297,15 +296,12 @@ namespace UnityEngine {
 			invocations.Add(new Invocation { target = target, method = method, due = Time.time + time, repeat = repeat });
 		}
 		internal static void CancelInvoke(MonoBehaviour target, string method) {
-			invocations.RemoveAll(i => i.target == (Object)target && (method == null || i.method == method));
-		}
-		internal static bool IsInvoking(MonoBehaviour target, string method) {
-			return invocations.Exists(i => i.target == (Object)target && i.method == method);
+			invocations.RemoveAll(i => i.target == (Object)target && i.method == method);
 		}
 
 		// Runs the routine to its first yield now; it goes on in later frames.
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name) {
-			Coroutine co = new Coroutine { owner = owner, routine = routine, methodName = name };
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine) {
+			Coroutine co = new Coroutine { owner = owner, routine = routine };
 			if (!owner.go.activeInHierarchy) {
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				co.done = true;
@@ -329,9 +325,8 @@ namespace UnityEngine {
 			co.waitUntil = wait != null ? Time.time + wait.seconds : 0f;
 			co.resumeFrame = Time.frameCount + 1;
 		}
-		internal static void StopCoroutines(MonoBehaviour owner, string name, IEnumerator routine) {
-			foreach (Coroutine co in coroutines)
-				if (co.owner == (Object)owner && (name == null || co.methodName == name) && (routine == null || co.routine == routine)) co.done = true;
+		internal static void StopCoroutines(MonoBehaviour owner) {
+			foreach (Coroutine co in coroutines) if (co.owner == (Object)owner) co.done = true;
 		}
 	}
 }

@@ -12,9 +12,7 @@ namespace UnityEngine {
 		internal int id = ++nextID;
 		string objName;
 		public virtual string name { get { return objName; } set { objName = value; } }
-		public HideFlags hideFlags;
 
-		public int GetInstanceID() { return id; }
 		public override string ToString() { return name; }
 		public override bool Equals(object o) { return o is Object && (Object)o == this; }
 		public override int GetHashCode() { return id; }
@@ -26,11 +24,9 @@ namespace UnityEngine {
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 
-		public static Object Instantiate(Object original) { return Host.Clone(original, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Host.Clone(original, position, rotation); }
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if (obj) Host.ScheduleDestroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { if (obj) Host.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object obj) {
 			GameObject go = obj is Component ? ((Component)obj).gameObject : obj as GameObject;
 			if (go) go.transform.root.gameObject.keep = true;
@@ -45,19 +41,11 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 	public enum Space { World, Self }
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
 	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent(Type type) { } }
-	[AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
 
 	public class GameObject : Object {
 		internal List<Component> components = new List<Component>();
@@ -67,13 +55,11 @@ namespace UnityEngine {
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) {
 			this.name = name;
 			AddComponent<Transform>();
 			Host.Register(this);
 		}
-		public GameObject(string name, params Type[] types) : this(name) { foreach (Type t in types) AddComponent(t); }
 
 		public Transform transform { get { return (Transform)components[0]; } }
 		public GameObject gameObject { get { return this; } }
@@ -85,14 +71,12 @@ namespace UnityEngine {
 				return p == null || p.gameObject.activeInHierarchy;
 			}
 		}
-		[Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 		public void SetActive(bool value) {
 			if (value == activeSelfValue) return;
 			List<Behaviour> before = Host.LiveBehaviours(this);
 			activeSelfValue = value;
 			Host.ActivationChanged(this, before);
 		}
-		public bool CompareTag(string t) { return tag == t; }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type) {
@@ -113,7 +97,6 @@ namespace UnityEngine {
 			return null;
 		}
 		public Component[] GetComponents(Type type) { return components.FindAll(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray(); }
-		public T[] GetComponents<T>() where T : Component { return Array.ConvertAll(GetComponents(typeof(T)), c => (T)c); }
 		public Component GetComponentInChildren(Type type) {
 			if (!activeInHierarchy && !prefab) return null;
 			Component c = GetComponent(type);
@@ -130,17 +113,10 @@ namespace UnityEngine {
 			Collect(type, includeInactive, found);
 			return found.ToArray();
 		}
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive), c => (T)c); }
-		public T[] GetComponentsInChildren<T>() where T : Component { return GetComponentsInChildren<T>(false); }
 		void Collect(Type type, bool includeInactive, List<Component> found) {
 			if (!includeInactive && !activeSelfValue) return;
 			found.AddRange(GetComponents(type));
 			foreach (Transform child in transform.children) child.gameObject.Collect(type, includeInactive, found);
-		}
-		public T GetComponentInParent<T>() where T : Component {
-			for (Transform t = transform; t != null; t = t.parent) { T c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-			return null;
 		}
 
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
@@ -148,13 +124,8 @@ namespace UnityEngine {
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-		public GUIText guiText { get { return GetComponent<GUIText>(); } }
-		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) {
@@ -163,15 +134,9 @@ namespace UnityEngine {
 		}
 		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) {
 			if (!Broadcast(methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) {
-			bool got = false;
-			for (Transform t = transform; t != null; t = t.parent) got |= t.gameObject.Deliver(methodName, value);
-			if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
 		}
 		bool Broadcast(string methodName, object value) {
 			bool got = Deliver(methodName, value);
@@ -212,14 +177,6 @@ namespace UnityEngine {
 			foreach (GameObject go in Host.Objects()) if (go.activeInHierarchy && go.tag == tag) found.Add(go);
 			return found.ToArray();
 		}
-		public static GameObject CreatePrimitive(PrimitiveType type) {
-			GameObject go = new GameObject(type.ToString());
-			go.AddComponent<MeshRenderer>();
-			if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>();
-			else if (type == PrimitiveType.Capsule) go.AddComponent<CapsuleCollider>();
-			else go.AddComponent<BoxCollider>();
-			return go;
-		}
 	}
 
 	public class Component : Object {
@@ -232,34 +189,15 @@ namespace UnityEngine {
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return go.GetComponent<T>(); }
 		public Component GetComponent(string type) { return go.GetComponent(type); }
-		public Component[] GetComponents(Type type) { return go.GetComponents(type); }
-		public T[] GetComponents<T>() where T : Component { return go.GetComponents<T>(); }
-		public Component GetComponentInChildren(Type type) { return go.GetComponentInChildren(type); }
-		public T GetComponentInChildren<T>() where T : Component { return go.GetComponentInChildren<T>(); }
-		public Component[] GetComponentsInChildren(Type type) { return go.GetComponentsInChildren(type); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return go.GetComponentsInChildren(type, includeInactive); }
-		public T[] GetComponentsInChildren<T>() where T : Component { return go.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return go.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() where T : Component { return go.GetComponentInParent<T>(); }
 		public Rigidbody rigidbody { get { return go.rigidbody; } }
 		public Collider collider { get { return go.collider; } }
 		public Renderer renderer { get { return go.renderer; } }
 		public AudioSource audio { get { return go.audio; } }
 		public Camera camera { get { return go.camera; } }
-		public Animation animation { get { return go.animation; } }
-		public Light light { get { return go.light; } }
 		public ParticleSystem particleSystem { get { return go.particleSystem; } }
-		public GUIText guiText { get { return go.guiText; } }
-		public GUITexture guiTexture { get { return go.guiTexture; } }
-		public void SendMessage(string methodName) { go.SendMessage(methodName); }
 		public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName) { go.BroadcastMessage(methodName); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { go.BroadcastMessage(methodName, options); }
-		public void BroadcastMessage(string methodName, object value) { go.BroadcastMessage(methodName, value); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { go.BroadcastMessage(methodName, value, options); }
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { go.SendMessageUpwards(methodName, value, options); }
 	}
 
 	public class Behaviour : Component {
@@ -278,44 +216,29 @@ namespace UnityEngine {
 
 	public class MonoBehaviour : Behaviour {
 		internal bool awoken, started;
-		public bool useGUILayout = true;
 
 		public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time, -1f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Host.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { Host.CancelInvoke(this, null); }
 		public void CancelInvoke(string methodName) { Host.CancelInvoke(this, methodName); }
-		public bool IsInvoking(string methodName) { return Host.IsInvoking(this, methodName); }
-		public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine, null); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value) {
-			MethodInfo m = Host.FindMethod(GetType(), methodName, value);
+		public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
+		public Coroutine StartCoroutine(string methodName) {
+			MethodInfo m = Host.FindMethod(GetType(), methodName, null);
 			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			object result = m.Invoke(this, m.GetParameters().Length == 0 ? null : new object[] { value });
-			return result is IEnumerator ? Host.StartCoroutine(this, (IEnumerator)result, methodName) : null;
+			object result = m.Invoke(this, m.GetParameters().Length == 0 ? null : new object[] { null });
+			return result is IEnumerator ? Host.StartCoroutine(this, (IEnumerator)result) : null;
 		}
-		public void StopCoroutine(string methodName) { Host.StopCoroutines(this, methodName, null); }
-		public void StopCoroutine(IEnumerator routine) { Host.StopCoroutines(this, null, routine); }
-		public void StopAllCoroutines() { Host.StopCoroutines(this, null, null); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
-	public class YieldInstruction { }
-	public sealed class Coroutine : YieldInstruction {
+	public sealed class Coroutine {
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
-		internal string methodName;
 		internal float waitUntil;
 		internal int resumeFrame;
 		internal bool done;
 	}
-	public sealed class WaitForSeconds : YieldInstruction {
+	public sealed class WaitForSeconds {
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
-	public sealed class AsyncOperation : YieldInstruction {
-		public bool isDone;
-		public float progress;
-		public bool allowSceneActivation = true;
-		public int priority;
-	}
+	public sealed class AsyncOperation { }
 }

@@ -4,8 +4,8 @@
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotation = 112, FreezeAll = 126 }
+	public enum ForceMode { Force = 0, Impulse = 1 }
+	public enum RigidbodyConstraints { None = 0 }
 
 	public struct LayerMask {
 		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Map", "Player", "OnlyCollideMap", "Holes", "CannonBall", "PowerUp", "Hud", "Switch" };
@@ -13,22 +13,15 @@ namespace UnityEngine {
 		public static implicit operator int(LayerMask m) { return m.value; }
 		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
 		public static int NameToLayer(string name) { return System.Array.IndexOf(names, name); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
 	}
 
-	public class PhysicMaterial : Object {
-		public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness;
-	}
+	public class PhysicMaterial : Object { }
 
-	public struct ContactPoint {
-		public Vector3 point, normal;
-		public Collider thisCollider, otherCollider;
-	}
+	public struct ContactPoint { public Vector3 point; }
 
 	public class Collision {
 		public Collider collider;
 		public ContactPoint[] contacts;
-		public Vector3 relativeVelocity;
 		public GameObject gameObject { get { return collider.gameObject; } }
 		public Transform transform { get { return collider.transform; } }
 		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
@@ -44,7 +37,7 @@ namespace UnityEngine {
 
 	public abstract class Collider : Component {
 		public bool enabled = true, isTrigger;
-		public PhysicMaterial material, sharedMaterial;
+		public PhysicMaterial material;
 		public Rigidbody attachedRigidbody {
 			get { for (Transform t = transform; t != null; t = t.parent) { Rigidbody r = t.gameObject.GetComponent<Rigidbody>(); if (r != null) return r; } return null; }
 		}
@@ -52,7 +45,6 @@ namespace UnityEngine {
 		internal abstract Vector3 Center();
 		internal abstract float Reach();
 		internal static float MaxScale(Transform t) { Vector3 s = t.lossyScale; return Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z))); }
-		public Vector3 ClosestPointOnBounds(Vector3 p) { return Closest(p); }
 	}
 
 	public class SphereCollider : Collider {
@@ -77,49 +69,18 @@ namespace UnityEngine {
 		}
 	}
 
-	public class CapsuleCollider : Collider {
-		public Vector3 center;
-		public float radius = 0.5f, height = 2f;
-		public int direction = 1;
-		internal override Vector3 Center() { return transform.TransformPoint(center); }
-		internal override float Reach() { return Mathf.Max(height / 2, radius) * MaxScale(transform); }
-		internal override Vector3 Closest(Vector3 p) {
-			Vector3 axis = direction == 0 ? Vector3.right : direction == 2 ? Vector3.forward : Vector3.up;
-			float half = Mathf.Max(height / 2 - radius, 0);
-			Vector3 a = transform.TransformPoint(center + axis * half), b = transform.TransformPoint(center - axis * half), ab = b - a;
-			float t = ab.sqrMagnitude > 0 ? Mathf.Clamp01(Vector3.Dot(p - a, ab) / ab.sqrMagnitude) : 0;
-			Vector3 c = a + ab * t, d = p - c;
-			float r = radius * MaxScale(transform);
-			return d.magnitude <= r ? p : c + d.normalized * r;
-		}
-	}
-
 	public class Rigidbody : Component {
 		public Vector3 velocity, angularVelocity;
 		public float mass = 1f, drag, angularDrag = 0.05f;
 		public bool useGravity = true, isKinematic;
 		public RigidbodyConstraints constraints;
-		bool sleeping;
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		public void MovePosition(Vector3 p) { transform.position = p; }
-		public void MoveRotation(Quaternion r) { transform.rotation = r; }
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
-		public void AddForce(Vector3 force, ForceMode mode) {
-			if (isKinematic) return;
-			velocity += Change(force, mode);
-			sleeping = false;
-		}
+		public void AddForce(Vector3 force, ForceMode mode) { if (!isKinematic) velocity += Change(force, mode); }
 		public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
 		public void AddTorque(float x, float y, float z) { AddTorque(new Vector3(x, y, z)); }
-		public void AddTorque(Vector3 torque, ForceMode mode) {
-			if (isKinematic) return;
-			angularVelocity += Change(torque, mode);
-			sleeping = false;
-		}
+		public void AddTorque(Vector3 torque, ForceMode mode) { if (!isKinematic) angularVelocity += Change(torque, mode); }
 		// Pushes away from the explosion, weaker with distance; upwardsModifier lowers the explosion's centre.
-		public void AddExplosionForce(float force, Vector3 position, float radius) { AddExplosionForce(force, position, radius, 0f, ForceMode.Force); }
 		public void AddExplosionForce(float force, Vector3 position, float radius, float upwardsModifier) { AddExplosionForce(force, position, radius, upwardsModifier, ForceMode.Force); }
 		public void AddExplosionForce(float force, Vector3 position, float radius, float upwardsModifier, ForceMode mode) {
 			Vector3 from = position - Vector3.up * upwardsModifier, d = transform.position - from;
@@ -128,19 +89,12 @@ namespace UnityEngine {
 			float scale = radius > 0 ? 1 - dist / radius : 1;
 			AddForce((dist > 0 ? d / dist : Vector3.up) * force * scale, mode);
 		}
-		Vector3 Change(Vector3 f, ForceMode mode) {
-			switch (mode) {
-				case ForceMode.Impulse: return f / mass;
-				case ForceMode.VelocityChange: return f;
-				case ForceMode.Acceleration: return f * Time.fixedDeltaTime;
-				default: return f / mass * Time.fixedDeltaTime;
-			}
-		}
-		public void WakeUp() { sleeping = false; }
-		public void Sleep() { sleeping = true; velocity = angularVelocity = Vector3.zero; }
-		public bool IsSleeping() { return sleeping; }
+		Vector3 Change(Vector3 f, ForceMode mode) { return mode == ForceMode.Impulse ? f / mass : f / mass * Time.fixedDeltaTime; }
+		// Bodies never sleep here.
+		public void WakeUp() { }
+		public bool IsSleeping() { return false; }
 		internal void Move(float dt) {
-			if (isKinematic || sleeping) return;
+			if (isKinematic) return;
 			transform.position += velocity * dt;
 			if (angularVelocity.sqrMagnitude > 0) transform.rotation = Quaternion.AngleAxis(angularVelocity.magnitude * Mathf.Rad2Deg * dt, angularVelocity) * transform.rotation;
 			velocity *= Mathf.Max(0, 1 - drag * dt);
@@ -151,7 +105,7 @@ namespace UnityEngine {
 	public class SpringJoint : Component {
 		public Rigidbody connectedBody;
 		public Vector3 anchor, connectedAnchor;
-		public float spring = 2f, damper = 0.2f, minDistance, maxDistance, breakForce = Mathf.Infinity;
+		public float spring = 2f, damper = 0.2f, maxDistance;
 		// Each fixed step the spring pulls the connected body toward the joint's anchor (and the joint's own body, if any,
 		// the other way): spring times the stretch beyond maxDistance, less damper times the closing speed.
 		internal void Pull() {
@@ -168,7 +122,7 @@ namespace UnityEngine {
 	}
 
 	public static class Physics {
-		public const int DefaultRaycastLayers = ~4, AllLayers = ~0, IgnoreRaycastLayer = 4;
+		public const int DefaultRaycastLayers = ~4, AllLayers = ~0;
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 		static HashSet<long> ignoredLayers = new HashSet<long>();
 		static Dictionary<long, KeyValuePair<Collider, Collider>> touching = new Dictionary<long, KeyValuePair<Collider, Collider>>();
@@ -245,10 +199,8 @@ namespace UnityEngine {
 				if (a && b) Tell(b, "OnTrigger" + phase, a);
 				return;
 			}
-			Vector3 va = a.attachedRigidbody != null ? a.attachedRigidbody.velocity : Vector3.zero, vb = b.attachedRigidbody != null ? b.attachedRigidbody.velocity : Vector3.zero;
-			Vector3 normal = (a.Center() - b.Center()).normalized;
-			Tell(a, "OnCollision" + phase, new Collision { collider = b, relativeVelocity = vb - va, contacts = new[] { new ContactPoint { point = point, normal = normal, thisCollider = a, otherCollider = b } } });
-			if (a && b) Tell(b, "OnCollision" + phase, new Collision { collider = a, relativeVelocity = va - vb, contacts = new[] { new ContactPoint { point = point, normal = -normal, thisCollider = b, otherCollider = a } } });
+			Tell(a, "OnCollision" + phase, new Collision { collider = b, contacts = new[] { new ContactPoint { point = point } } });
+			if (a && b) Tell(b, "OnCollision" + phase, new Collision { collider = a, contacts = new[] { new ContactPoint { point = point } } });
 		}
 		// The collider's object hears it, and so does its rigidbody's object when that is another.
 		static void Tell(Collider c, string message, object arg) {
@@ -293,9 +245,6 @@ namespace UnityEngine {
 			}
 			return hits.ToArray();
 		}
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance) { return RaycastAll(origin, direction, distance, DefaultRaycastLayers); }
-		public static RaycastHit[] RaycastAll(Ray ray, float distance) { return RaycastAll(ray.origin, ray.direction, distance); }
-		public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask) { return RaycastAll(ray.origin, ray.direction, distance, layerMask); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) {
 			hitInfo = new RaycastHit();
 			bool any = false;
@@ -305,15 +254,8 @@ namespace UnityEngine {
 		}
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Raycast(origin, direction, out hitInfo, distance, DefaultRaycastLayers); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Raycast(origin, direction, out hitInfo, Mathf.Infinity); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { RaycastHit h; return Raycast(origin, direction, out h, distance, layerMask); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { RaycastHit h; return Raycast(origin, direction, out h, distance); }
-		public static bool Raycast(Vector3 origin, Vector3 direction) { RaycastHit h; return Raycast(origin, direction, out h); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { return Raycast(ray.origin, ray.direction, out hitInfo, distance, layerMask); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray.origin, ray.direction, out hitInfo, distance); }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray.origin, ray.direction, out hitInfo); }
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask) { return Raycast(start, end - start, out hitInfo, (end - start).magnitude, layerMask); }
 		public static bool Linecast(Vector3 start, Vector3 end, int layerMask) { RaycastHit h; return Linecast(start, end, out h, layerMask); }
-		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo) { return Linecast(start, end, out hitInfo, DefaultRaycastLayers); }
-		public static bool Linecast(Vector3 start, Vector3 end) { RaycastHit h; return Linecast(start, end, out h); }
 	}
 }

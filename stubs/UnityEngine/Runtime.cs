@@ -7,56 +7,38 @@ namespace UnityEngine {
 	public static class Time {
 		static float scaledDelta;
 		internal static bool inFixed;
-		internal static float levelLoadTime;
-		public static float time, fixedTime, realtimeSinceStartup, unscaledDeltaTime;
-		public static float timeScale = 1f, fixedDeltaTime = 0.02f, maximumDeltaTime = 0.3333f;
+		public static float time, fixedTime, realtimeSinceStartup;
+		public static float timeScale = 1f, fixedDeltaTime = 0.02f;
 		public static int frameCount;
 		public static float deltaTime { get { return inFixed ? fixedDeltaTime : scaledDelta; } }
-		public static float smoothDeltaTime { get { return scaledDelta; } }
-		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 		internal static void Advance(float real) {
 			frameCount++;
-			unscaledDeltaTime = real;
 			realtimeSinceStartup += real;
 			scaledDelta = real * timeScale;
 			time += scaledDelta;
 		}
-		internal static void Reset() { time = fixedTime = realtimeSinceStartup = scaledDelta = levelLoadTime = 0; timeScale = 1; frameCount = 0; }
+		internal static void Reset() { time = fixedTime = realtimeSinceStartup = scaledDelta = 0; timeScale = 1; frameCount = 0; }
 	}
 
 	public static class Debug {
 		public static void Log(object message) { Host.Print("[log] " + message); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Host.Print("[warning] " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Host.Print("[error] " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 	}
 
 	public static class Gizmos {
-		public static Color color;
 		public static void DrawIcon(Vector3 center, string name) { }
-		public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
 	}
-
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
 
 	public static class Application {
 		public static int targetFrameRate = -1;
-		public static bool isEditor;
 		public static bool quit;
-		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
 		public static string loadedLevelName { get { return Host.loadedScene; } }
 		public static void LoadLevel(string name) { Host.LoadLevel(name); }
 		public static AsyncOperation LoadLevelAsync(string name) { Host.LoadLevel(name); return new AsyncOperation(); }
 		public static void Quit() { quit = true; Host.Print("[quit]"); }
-		public static void OpenURL(string url) { Host.Print("[url] " + url); }
 	}
 
 	// Keeps its values in a plain file between runs (one "key\ttype\tvalue" line each).
@@ -80,18 +62,11 @@ namespace UnityEngine {
 			File.WriteAllLines(path, lines);
 		}
 		public static bool HasKey(string key) { return Values().ContainsKey(key); }
-		public static void DeleteKey(string key) { Values().Remove(key); Save(); }
 		public static void DeleteAll() { Values().Clear(); Save(); }
 		public static void Reload() { values = null; }
 		public static void SetInt(string key, int value) { Set(key, value.ToString()); }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { int v; return HasKey(key) && int.TryParse(Values()[key], out v) ? v : defaultValue; }
-		public static void SetFloat(string key, float value) { Set(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { float v; return HasKey(key) && float.TryParse(Values()[key], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) ? v : defaultValue; }
-		public static void SetString(string key, string value) { Set(key, value); }
-		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string defaultValue) { return HasKey(key) ? Values()[key] : defaultValue; }
 	}
 
 	// Finds the blank placeholders the game ships in its Resources folder: sounds ("sfx_...") load as clips, the rest as empty objects.
@@ -107,35 +82,30 @@ namespace UnityEngine {
 			loaded[path] = found;
 			return found;
 		}
-		public static Object Load(string path, Type type) { Object o = Load(path); return type.IsInstanceOfType(o) ? o : null; }
 	}
 
 	public static class Screen {
 		public static int width = 1024, height = 768;
-		public static bool lockCursor, showCursor = true;
-		public static float dpi = 132;
+		public static bool lockCursor;
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public struct Touch {
 		public int fingerId;
-		public Vector2 position, deltaPosition;
-		public float deltaTime;
-		public int tapCount;
+		public Vector2 position;
 		public TouchPhase phase;
 	}
 
-	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, A = 97, D = 100, S = 115, W = 119, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, End = 279, RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, Mouse0 = 323, Mouse1 = 324 }
+	public enum KeyCode { Escape = 27, End = 279, RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306 }
 
 	// Input state is set by the host between frames; Down and Up last the one frame that follows a change.
 	public static class Input {
-		static HashSet<string> held = new HashSet<string>(), before = new HashSet<string>(), frame = new HashSet<string>(), frameBefore = new HashSet<string>();
+		static HashSet<string> held = new HashSet<string>(), frame = new HashSet<string>(), frameBefore = new HashSet<string>();
 		static Dictionary<string, float> axes = new Dictionary<string, float>();
 		static SortedDictionary<int, Vector2> fingers = new SortedDictionary<int, Vector2>();
 		static Dictionary<int, Vector2> lastFingers = new Dictionary<int, Vector2>();
 		static List<Touch> frameTouches = new List<Touch>();
 		public static Vector3 mousePosition;
-		public static bool multiTouchEnabled = true;
 
 		public static void SetMouseButton(int button, bool down) { Set("mouse" + button, down); }
 		public static void SetKey(KeyCode key, bool down) { Set("key" + key, down); }
@@ -151,11 +121,10 @@ namespace UnityEngine {
 			foreach (KeyValuePair<int, Vector2> f in fingers) {
 				Vector2 last;
 				bool had = lastFingers.TryGetValue(f.Key, out last);
-				frameTouches.Add(new Touch { fingerId = f.Key, position = f.Value, deltaPosition = had ? f.Value - last : Vector2.zero, tapCount = 1, deltaTime = Time.unscaledDeltaTime,
-					phase = !had ? TouchPhase.Began : (f.Value - last).sqrMagnitude > 0 ? TouchPhase.Moved : TouchPhase.Stationary });
+				frameTouches.Add(new Touch { fingerId = f.Key, position = f.Value, phase = !had ? TouchPhase.Began : (f.Value - last).sqrMagnitude > 0 ? TouchPhase.Moved : TouchPhase.Stationary });
 			}
 			foreach (KeyValuePair<int, Vector2> f in lastFingers)
-				if (!fingers.ContainsKey(f.Key)) frameTouches.Add(new Touch { fingerId = f.Key, position = f.Value, tapCount = 1, phase = TouchPhase.Ended });
+				if (!fingers.ContainsKey(f.Key)) frameTouches.Add(new Touch { fingerId = f.Key, position = f.Value, phase = TouchPhase.Ended });
 		}
 		internal static void EndFrame() {
 			frameBefore = frame;
@@ -169,33 +138,21 @@ namespace UnityEngine {
 		static bool Down(string n) { return frame.Contains(n) && !frameBefore.Contains(n); }
 		static bool Up(string n) { return !frame.Contains(n) && frameBefore.Contains(n); }
 
-		public static bool GetMouseButton(int button) { return Now("mouse" + button); }
 		public static bool GetMouseButtonDown(int button) { return Down("mouse" + button); }
 		public static bool GetMouseButtonUp(int button) { return Up("mouse" + button); }
 		public static bool GetKey(KeyCode key) { return Now("key" + key); }
 		public static bool GetKeyDown(KeyCode key) { return Down("key" + key); }
-		public static bool GetKeyUp(KeyCode key) { return Up("key" + key); }
-		public static bool GetButton(string name) { return Now("button" + name); }
 		public static bool GetButtonDown(string name) { return Down("button" + name); }
-		public static bool GetButtonUp(string name) { return Up("button" + name); }
 		public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
-		public static float GetAxisRaw(string name) { return GetAxis(name); }
 		public static int touchCount { get { return frameTouches.Count; } }
 		public static Touch[] touches { get { return frameTouches.ToArray(); } }
 		public static Touch GetTouch(int index) { return frameTouches[index]; }
-		public static bool anyKeyDown { get { foreach (string n in frame) if (!frameBefore.Contains(n)) return true; return false; } }
 	}
-
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
 	// Plain perspective maths over the camera's pose, field of view and pixel rect; nothing is drawn.
 	public class Camera : Behaviour {
-		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth, orthographicSize = 5f;
-		public bool orthographic;
+		public float fieldOfView = 60f, depth;
 		public Rect rect = new Rect(0, 0, 1, 1);
-		public int cullingMask = -1;
-		public Color backgroundColor;
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public static Camera main {
 			get {
 				foreach (Object o in FindObjectsOfType(typeof(Camera))) if (((Camera)o).enabled && ((Camera)o).CompareTag("MainCamera")) return (Camera)o;
@@ -203,15 +160,9 @@ namespace UnityEngine {
 			}
 		}
 		public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); } }
-		public float pixelWidth { get { return pixelRect.width; } }
-		public float pixelHeight { get { return pixelRect.height; } }
 		public float aspect { get { return pixelRect.width / pixelRect.height; } }
 
 		public Ray ViewportPointToRay(Vector3 v) {
-			if (orthographic) {
-				Vector3 o = transform.TransformPoint(new Vector3((2 * v.x - 1) * orthographicSize * aspect, (2 * v.y - 1) * orthographicSize, nearClipPlane));
-				return new Ray(o, transform.forward);
-			}
 			float h = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 			Vector3 dir = transform.rotation * new Vector3((2 * v.x - 1) * h * aspect, (2 * v.y - 1) * h, 1f);
 			return new Ray(transform.position, dir.normalized);
@@ -221,14 +172,11 @@ namespace UnityEngine {
 		public Vector3 ViewportToScreenPoint(Vector3 v) { Rect r = pixelRect; return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z); }
 		// z is the distance along the camera's forward axis.
 		public Vector3 ViewportToWorldPoint(Vector3 v) {
-			if (orthographic) return transform.TransformPoint(new Vector3((2 * v.x - 1) * orthographicSize * aspect, (2 * v.y - 1) * orthographicSize, v.z));
 			float h = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 			return transform.position + transform.rotation * new Vector3((2 * v.x - 1) * h * aspect * v.z, (2 * v.y - 1) * h * v.z, v.z);
 		}
-		public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(ScreenToViewportPoint(p)); }
 		public Vector3 WorldToViewportPoint(Vector3 w) {
 			Vector3 local = Quaternion.Inverse(transform.rotation) * (w - transform.position);
-			if (orthographic) return new Vector3((local.x / (orthographicSize * aspect) + 1) / 2, (local.y / orthographicSize + 1) / 2, local.z);
 			float h = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 			if (Mathf.Abs(local.z) < 1e-6f) local.z = 1e-6f;
 			return new Vector3((local.x / (local.z * h * aspect) + 1) / 2, (local.y / (local.z * h) + 1) / 2, local.z);
