@@ -68,6 +68,7 @@ public class TimeBattle : MonoBehaviour {
 			utility.SpawnEffectAtLoc("TimeBattlePoof", deathHoles[nextHole].holeCover.transform.position, Quaternion.identity);
 			deathHoles[nextHole].holeCover.SetActive(false);
 			deathHoles[nextHole].lastActive = true;
+			deathHoles[nextHole].timesActive++;
 			
 			if (lastHole != -1) {
 				deathHoles[lastHole].holeCover.SetActive(true);

@@ -71,6 +71,7 @@ public class Arenas2 {
 		});
 		Host.Step();
 		Assert.Equal(GamePrime.instance.transform, battle.transform.parent);
+		int first = -1;
 		for (int turn = 0; turn < 3; turn++) {
 			int chosen = battle.nextHole;
 			Assert.True(chosen != 3 && battle.holes[0].position == covers[chosen].transform.position);
@@ -80,6 +81,9 @@ public class Arenas2 {
 			for (int i = 0; i < 4; i++) Assert.Equal(i != chosen, covers[i].activeSelf);
 			Assert.Equal(covers[chosen].transform.position, battle.holes[1].position);
 			Assert.InRange(Quaternion.Angle(battle.hand.transform.rotation, Quaternion.Euler(0, battle.deathHoles[battle.nextHole].angle, 0)), 0f, 1f);
+			// The first hole opened once and is covered again: at this pick it weighs one less than the hole never opened.
+			if (turn == 1) Assert.Equal(battle.deathHoles[3 - first - chosen].probability - 1, battle.deathHoles[first].probability);
+			first = chosen;
 		}
 		NoErrors();
 	}
