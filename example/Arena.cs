@@ -5,7 +5,7 @@
 using UnityEngine;
 
 public static partial class Scenes {
-	static partial void BuildArena() {
+	static void Arena() {
 		ArenaKit.Build();
 	}
 
@@ -40,12 +40,6 @@ public static partial class Scenes {
 			return go.AddComponent<DisplayScreen>();
 		}
 		static AudioClip Clip(string name) { return new AudioClip { name = name }; }
-		static UniversalSwitch Switch(GameObject go) {
-			UniversalSwitch s = go.AddComponent<UniversalSwitch>();
-			s.linkedSwitchs = new UniversalSwitch[0]; s.movers = new UniversalSwitch.Mover[0]; s.rotators = new UniversalSwitch.Rotator[0];
-			s.pushers = new UniversalSwitch.Pusher[0]; s.triggerObjects = new UniversalSwitch.TriggerObject[0];
-			return s;
-		}
 		static Button MenuButton(string element, Transform parent, Vector3 localPosition, bool disabled) {
 			GameObject go = Obj(element, parent, localPosition);
 			go.layer = hudLayer;

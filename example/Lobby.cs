@@ -7,7 +7,7 @@ using UnityEngine;
 public static partial class Scenes {
 	static readonly Rect[] shuttleRects = { new Rect(0, 0.55f, 0.45f, 0.45f), new Rect(0.55f, 0.55f, 0.45f, 0.45f), new Rect(0, 0, 0.45f, 0.45f), new Rect(0.55f, 0, 0.45f, 0.45f) };
 
-	static partial void BuildLobby() {
+	static void Lobby() {
 		GameObject prime = new GameObject("LobbyPrime");
 		prime.AddComponent<AudioSource>();
 		GameLobby lobby = prime.AddComponent<GameLobby>();

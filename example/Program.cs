@@ -68,8 +68,7 @@ public static class Program {
 		GameObject go = GameObject.Find(name);
 		if (go == null) { Host.Print("? no object named " + name); return Input.mousePosition; }
 		Vector3 target = go.transform.position;
-		Camera found = null;
-		foreach (Camera cam in new[] { Camera.main }) if (cam != null) found = cam;
+		Camera found = Camera.main;
 		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(Camera))) {
 			Camera cam = (Camera)o;
 			Vector3 p = cam.WorldToScreenPoint(target);

@@ -11,9 +11,4 @@ public static partial class Scenes {
 		Host.RegisterScene("__GameLobby", Lobby);
 		foreach (string map in MapScenes) Host.RegisterScene(map, Arena);
 	}
-
-	static partial void BuildLobby();
-	static partial void BuildArena();
-	static void Lobby() { BuildLobby(); }
-	static void Arena() { BuildArena(); }
 }

@@ -53,7 +53,7 @@ public class Button : MonoBehaviour {
 
 	void FindMenuController () {
 		// The arena's MenuController is on "GamePrime", the lobby's on "LobbyPrime".
-		if (GameObject.Find("GamePrime")) menuController = GameObject.Find("GamePrime").GetComponent<MenuController>();
-		else if (GameObject.Find("LobbyPrime")) menuController = GameObject.Find("LobbyPrime").GetComponent<MenuController>();
+		GameObject prime = GameObject.Find("GamePrime") ?? GameObject.Find("LobbyPrime");
+		if (prime) menuController = prime.GetComponent<MenuController>();
 	}
 }

@@ -117,7 +117,14 @@ public class MousePrime : MonoBehaviour {
 			return;
 		}
 		player.mouseTracking = false;
-		// A release while input is blocked lets go of the aim without firing.
+		LetGo(gamePrime, player);
+	}
+
+	/// <summary>
+	/// Ends an aim: a release (or a finger's lift, from TouchPrime) fires, unless input is blocked, when
+	/// it lets go of the aim without firing.
+	/// </summary>
+	public static void LetGo (GamePrime gamePrime, PlayerController player) {
 		if (gamePrime.inputBlock.activeSelf) {
 			player.Cocked(false);
 		} else {

@@ -87,12 +87,7 @@ public class TouchPrime : MonoBehaviour {
 		if (player.touchID == slot) {
 			player.touchID = -1;
 		}
-		// A lift while input is blocked lets go of the aim without firing.
-		if (gamePrime && gamePrime.inputBlock.activeSelf) {
-			player.Cocked(false);
-		} else {
-			player.Fire();
-		}
+		MousePrime.LetGo(gamePrime, player);
 	}
 
 	void Press (int slot) {

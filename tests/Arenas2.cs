@@ -9,8 +9,7 @@ public class Arenas2 {
 	// Two humans; returns the player whose turn it is.
 	static int Match() {
 		World.Match(new[] { "human", "human" });
-		World.Until(() => TurnPlayer() != -1, 20);
-		return TurnPlayer();
+		return WaitTurn();
 	}
 	static GameObject Obj(string name, Vector3 at, Transform parent = null, string tag = "Untagged") {
 		GameObject go = new GameObject(name) { tag = tag };

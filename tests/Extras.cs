@@ -8,7 +8,6 @@ using static World;
 public class Extras {
 	static readonly string[] humanAndCpu = { "human", "cpu" }, twoHumans = { "human", "human" };
 	static int Begun() { return Host.output.FindAll(l => l == "[text] Banner: BEGIN!").Count; }
-	static int WaitTurn() { World.Until(() => TurnPlayer() != -1, 20); return TurnPlayer(); }
 	// The scene GotoNextMap loads after the given one: the next available map, wrapping round.
 	static string After(string scene) {
 		int[] levels = GameLobby.ValidLevels();

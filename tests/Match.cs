@@ -6,7 +6,6 @@ using static World;
 // Jobs 7-10 and 15: the match, run from the start on typed input, and the rules they rest on.
 public class Match {
 	static readonly string[] humanAndCpu = { "human", "cpu" }, twoHumans = { "human", "human" };
-	static void WaitTurn() { World.Until(() => TurnPlayer() != -1, 20); }
 	// The shooter hits the other player, who slides off the arena.
 	static void KnockOff(int shooter, int target) {
 		Shoot(shooter, P(target).transform.position);

@@ -46,6 +46,8 @@ public static class World {
 	public static bool Saw(string line) { return Host.output.Contains(line); }
 	public static int Count(string line) { return Host.output.FindAll(l => l == line).Count; }
 	public static void NoErrors() { Assert.DoesNotContain(Host.output, l => l.StartsWith("[error]")); }
+	// Returns the turn player once a turn has begun.
+	public static int WaitTurn() { Until(() => TurnPlayer() != -1, 20); return TurnPlayer(); }
 	public static int TurnPlayer() { for (int i = 0; i < 4; i++) if (GameLobby.players[i].active && P(i).turn) return i; return -1; }
 	public static void Fall(int i) { P(i).transform.position = GameObject.Find("DeathZone/Hole2").transform.position; }
 	// The player presses its saucer and drags away from the target: the release fires at it.
