@@ -189,10 +189,10 @@ public class AIController : MonoBehaviour {
 			if(decisionMatrix[maxScore].playerID == playerController.playerID){
 				direction1 = aiControllerPrime.holes[decisionMatrix[maxScore].hole].transform.position - difference;
 				direction1.y = 0;
-				// Ten units opposite the hole direction, measured from the AI's own position, then
-				// moved to a wall hit that is far enough and clear of holes.
+				// Ten units opposite the hole direction, measured from the AI's own position; the
+				// line toward it is searched for a wall hit that is far enough and clear of holes.
 				aimTarget = direction1.normalized * -10.0f + playerController.transform.position;
-				aimTarget = FindSafeWall(aimTarget);
+				aimTarget = FindSafeWall(aimTarget - playerController.transform.position);
 				// Ten extra seconds delay detonation well past arrival.
 				timeToDetonate = (aimTarget - target).magnitude / playerController.ballSpeed + 10;
 			}else{
@@ -772,7 +772,7 @@ public class AIController : MonoBehaviour {
 					RaycastHit rayTest;
 					if(Physics.Raycast(playerController.cannonTip.position, differenceNormal, out rayTest, 1000.0f, lineOfSightCheck.value)){
 						if(rayTest.collider.transform == GameLobby.players[playerID].controller.transform.parent){
-							currentScore += (1 / aiVariables[powerUp].distanceToPlayer * Vector3.SqrMagnitude(differenceNormal));
+							currentScore += (1f / aiVariables[powerUp].distanceToPlayer * Vector3.SqrMagnitude(differenceNormal));
 						}else{
 							return;
 						}
@@ -796,7 +796,7 @@ public class AIController : MonoBehaviour {
 			RaycastHit rayHolder;
 			if(Physics.Raycast(playerController.turret.transform.position, differenceNormal, out rayHolder, 1000.0f, lineOfSightCheck.value)){
 				if(rayHolder.collider.transform == GameLobby.players[playerID].controller.transform){
-					currentScore += 1 / aiVariables[powerUp].distanceToPlayer * Vector3.SqrMagnitude(differenceNormal);
+					currentScore += 1f / aiVariables[powerUp].distanceToPlayer * Vector3.SqrMagnitude(differenceNormal);
 					for(int i = 0; i < aiControllerPrime.holes.Length; i++){
 						float distance = Vector3.SqrMagnitude(difference - aiControllerPrime.holes[i].transform.position);
 						if(distance < dist){

@@ -101,6 +101,7 @@ public class GrapplingHook : MonoBehaviour
                 }
 
 
+                timer = Time.time;
                 stopped = true;
             }
         }

@@ -53,6 +53,20 @@ public class Match2 {
 		NoErrors();
 	}
 
+	[Fact]
+	public void CpuPlungesItselfToAWallFarEnoughFromItsHole() {
+		World.Match(new[] { "cpu", "human" });
+		// With the rival out of reach, the plunger on itself is the CPU's only pick; it aims without timing error.
+		GameLobby.players[1].dead = true;
+		P(0).aiController.timeError = 0;
+		P(0).hudController.LoadHolster(6, P(0).transform.position, Quaternion.identity);
+		World.Until(() => Saw("[sound] sfx_Plunger"), 20);
+		// The hook holds on the wall beyond the CPU, not on the rival across the arena's centre.
+		GrapplingHook hook = (GrapplingHook)Object.FindObjectOfType(typeof(GrapplingHook));
+		Assert.True(hook && !P(0).hookedPlayer && hook.transform.position.z > 26);
+		NoErrors();
+	}
+
 	// Counts the "Next" broadcasts GamePrime sends to its own object.
 	class NextProbe : MonoBehaviour { public List<float> times = new List<float>(); void Next() { times.Add(Time.time); } }
 
@@ -289,6 +303,19 @@ public class Match2 {
 	}
 
 	[Fact]
+	public void PlungerOnAWallSpringsTheShooterThereAfterASlowFlight() {
+		int s = Humans();
+		Equip(s, 6);
+		Vector3 start = P(s).transform.position;
+		Shoot(s, new Vector3(5, 1, 27));
+		// The hook flies for over two seconds; the stall time counts from when it attaches.
+		((GrapplingHook)Object.FindObjectOfType(typeof(GrapplingHook))).projectileSpeed = 10;
+		World.Until(() => !P(s).myCurrentCannonBall, 15);
+		Assert.True((P(s).transform.position - start).magnitude > 10);
+		NoErrors();
+	}
+
+	[Fact]
 	public void HairDryerBlowsTheRivalInFrontAwayUntilDetonated() {
 		int s = Humans(), o = 1 - s;
 		Equip(s, 8);
@@ -312,6 +339,12 @@ public class Match2 {
 		for (int i = 0; i < 2000; i++) picks[ai.CalculateDecision()]++;
 		Assert.Equal(0, picks[1]);
 		Assert.InRange(picks[2] / (float)picks[0], 2.6f, 3.4f);
+		ai.decisionMatrix.Clear();
+		// A distance weight above one still gives the hair dryer pick a finite score.
+		ai.aiVariables[8].distanceToPlayer = 2;
+		ai.lineOfSightCheck.value |= 1 << LayerMask.NameToLayer("Player");
+		ai.DecisionSetup(0, 8, 0);
+		Assert.True(float.IsFinite(ai.decisionMatrix[0].score));
 		ai.decisionMatrix.Clear();
 		ai.DecisionSetup(1, 0, -1);
 		GameLobby.players[0].dead = true;
