@@ -9,7 +9,7 @@ public class MusicBox : MonoBehaviour {
 	public float pitchChange = .8f;
 	public float pitchChangeDuration = .5f;
 	private float startingPitch = 1f;
-	private bool pitchChanged = true;
+	private bool pitchChanged = false;
 	public float startDelay = 3f;
 	
 	public bool boxEnabled = true;	//set on app init

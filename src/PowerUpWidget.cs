@@ -35,7 +35,7 @@ public class PowerUpWidget : MonoBehaviour {
 	/// </summary>
 	public void Move (float duration, bool call) {
 		Move (duration);
-		callBack = true;
+		callBack = call;
 	}
 	
 	public void Move (float duration) {

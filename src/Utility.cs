@@ -40,8 +40,7 @@ public class Utility : MonoBehaviour {
 			Debug.LogError("There was no particle found that matched the name " + effect + "!");
 			return;
 		}
-		// Rotation comes from the prefab.
-		Instantiate(effectReady, pos, effectReady.transform.rotation);
+		Instantiate(effectReady, pos, rot);
 	}
 	
 	/// <summary>
@@ -83,13 +82,13 @@ public class Utility : MonoBehaviour {
 	
 	/// <summary>
 	/// There is no missing-resource check here, unlike the other loaders. Placement uses pos with
-	/// the prefab's rotation.
+	/// the prefab's rotation turned rot degrees about Y.
 	/// </summary>
 	public void SpawnAttachedEffectToTransformWithPositionAndYRotation(string effect, Transform target, Vector3 pos, int rot)
 	{
 		GameObject targetObject = (GameObject)Resources.Load(effect) as GameObject;
 		
-		GameObject newEffect = (GameObject)Instantiate(targetObject, pos, targetObject.transform.rotation);
+		GameObject newEffect = (GameObject)Instantiate(targetObject, pos, Quaternion.Euler(0, rot, 0) * targetObject.transform.rotation);
 		
 		if (newEffect)
 		{

@@ -179,6 +179,8 @@ public class Extras {
 		Assert.True(Vector3.Distance(new Vector3(Mathf.Sin(a), 0, Mathf.Cos(a)) * arc.radius, ring.vertices[1]) < 0.01f && ring.vertices.Length < early);
 		Aim(s, P(1 - s).transform.position);
 		World.Type("release", "wait 0.1");
+		// The muzzle flash is turned 90 degrees about Y.
+		Assert.Equal(90, GameObject.Find("CannonFire(Clone)").transform.eulerAngles.y, 1);
 		Transform shadow = P(s).myCurrentCannonBall.shadowWidget.transform.Find("Shadow");
 		Assert.Equal(0.5f, shadow.position.y, 3);
 		Assert.Equal(0.4f, shadow.renderer.material.color.a, 3);
