@@ -1019,13 +1019,13 @@ public class GamePrime : MonoBehaviour {
 	}
 
 	public void RespawnReadyPlayer() {
-		if (GameLobby.players[turnMatrix[turnCounter, 0]].dead && GameLobby.players[turnMatrix[turnCounter, 0]].readyForRespawn) {
-			RespawnPlayer(turnMatrix[turnCounter, 0]);
+		if (GameLobby.players[turnMatrix[turnCounter, 1]].dead && GameLobby.players[turnMatrix[turnCounter, 1]].readyForRespawn) {
+			RespawnPlayer(turnMatrix[turnCounter, 1]);
 		}
 	}
 
 	public bool IsPlayerRespawning() {
-		if (GameLobby.players[turnMatrix[turnCounter, 0]].dead && GameLobby.players[turnMatrix[turnCounter, 0]].readyForRespawn) {
+		if (GameLobby.players[turnMatrix[turnCounter, 1]].dead && GameLobby.players[turnMatrix[turnCounter, 1]].readyForRespawn) {
 			return true;
 		} else {
 			return false;
@@ -1033,7 +1033,7 @@ public class GamePrime : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The side effect counts a missed turn for the row's column-0 entry whenever every member in
+	/// The side effect counts a missed turn for the row's first member whenever every member in
 	/// the row is dead, so each extra call in that state adds another miss.
 	/// </summary>
 	public int ValidPlayerTurn() {
@@ -1042,7 +1042,7 @@ public class GamePrime : MonoBehaviour {
 				return turnMatrix[turnCounter, y];
 			}
 		}
-		GameLobby.players[turnMatrix[turnCounter, 0]].missedTurns++;
+		GameLobby.players[turnMatrix[turnCounter, 1]].missedTurns++;
 		return -1;
 	}
 
@@ -1105,9 +1105,8 @@ public class GamePrime : MonoBehaviour {
 
 	public int PlayersPerTeam() {
 		int playerPerTeam = 0;
-		// The division is integer division and happens before Mathf.Ceil, so 4 players on 2 teams
-		// gives 2, and 5 players on 2 teams also gives 2.
-		playerPerTeam = (int)Mathf.Ceil((PlayerCount() / TeamCount()));
+		// Rounded up, so 4 players on 2 teams gives 2, and 3 players on 2 teams also gives 2.
+		playerPerTeam = (int)Mathf.Ceil((PlayerCount() / (float)TeamCount()));
 		
 		return playerPerTeam;
 	}
@@ -1128,11 +1127,11 @@ public class GamePrime : MonoBehaviour {
 		int playerCount = 0;
 		for (int i = 0; i < GameLobby.players.Length; i++) {
 			if (!gameOverCheck) {
-				if (GameLobby.players[i].team != team && !GameLobby.players[i].dead) {
+				if (GameLobby.players[i].team != team && !GameLobby.players[i].dead && GameLobby.players[i].active) {
 					playerCount++;
 				}
 			} else {
-				if (GameLobby.players[i].team != team && !GameLobby.players[i].gameOver) {
+				if (GameLobby.players[i].team != team && !GameLobby.players[i].gameOver && GameLobby.players[i].active) {
 					playerCount++;
 				}
 			}
@@ -1227,6 +1226,10 @@ public class GamePrime : MonoBehaviour {
 				teamID_Array[counter] = i;
 				counter++;
 			}
+		}
+		// A smaller team repeats its members to fill the row.
+		for (int i = counter; i < teamID_Array.Length; i++) {
+			teamID_Array[i] = teamID_Array[i - counter];
 		}
 
 		return teamID_Array;

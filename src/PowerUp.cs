@@ -157,10 +157,12 @@ public class PowerUp : MonoBehaviour {
 			}
 			else
 			{
-				// This early return also skips PickedUp, so powerUpSpawned keeps counting this
-				// crate.
+				// A player already carrying one loses the crate, which is no longer counted.
 				if (powerUpOwner.carryingPowerUp)
+				{
+					powerUpPrime.PickedUp(spawnID);
 					return;
+				}
 				
 				powerUpOwner.LoadPowerUp(powerUpID, transform.position, transform.rotation);
 				Effects.instance.PlayCratePoof(transform.position);

@@ -71,7 +71,7 @@ public class PowerUpBomber : MonoBehaviour {
 		
 		if (powerUp)
 		{
-			if (Time.time - (timeKeep + timeToDrop) < 2.3 && !playPowerUpDrop)
+			if ((timeKeep + timeToDrop) - Time.time < 2.3 && !playPowerUpDrop)
 			{
 				playPowerUpDrop = true;
 				if (evil)

@@ -132,7 +132,7 @@ public class PowerUpPrime : MonoBehaviour {
 									   Random.Range(-1.0f * powerUpSpawn.position.z, powerUpSpawn.position.z));
 			Vector3 cameraReflection = 1.2f * (targetVector - new Vector3(0, powerUpSpawn.position.y, 0)) - 
 				Camera.main.transform.position;
-			availableSpawn = CheckPowerUpSpawn(targetVector) && CheckPowerUpSpawn(cameraReflection);
+			availableSpawn = CheckPowerUpSpawn(targetVector - Camera.main.transform.position) && CheckPowerUpSpawn(cameraReflection);
 			if (availableSpawn)
 				break;
 			else
@@ -169,8 +169,14 @@ public class PowerUpPrime : MonoBehaviour {
 		{
 			// Debug console is ON, overriding normal controller mode
 			controllerToUse = powerUpController;
-			// lastSpawnedPowerUp is not updated here, so instantTrigger comes from the previous
-			// pick.
+			// instantTrigger comes from the entry holding the debug power-up, or the first entry
+			// when none does.
+			lastSpawnedPowerUp = 0;
+			for (int i = 0; i < controllerToUse.Length; i++)
+			{
+				if (controllerToUse[i].powerUpValue == GameLobby.debugPowerup)
+					lastSpawnedPowerUp = i;
+			}
 			powerUpScript.powerUpID = GameLobby.debugPowerup;
 		}
 		else

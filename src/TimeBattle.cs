@@ -148,17 +148,24 @@ public class TimeBattle : MonoBehaviour {
 				}
 			}
 		}
+		// With a player near every candidate, each of them gets one entry.
+		if (selectableHoles.Count == 0) {
+			for (j=0; j<deathHoles.Length; j++) {
+				if (deathHoles[j].selectable && !deathHoles[j].lastActive) {
+					selectableHoles.Add(j);
+				}
+			}
+		}
 		RandomizeArray(selectableHoles);
-		// The integer Random.Range excludes its upper bound, so the last list entry is never
-		// picked; an empty list throws.
-		return (int)selectableHoles[Random.Range(0, selectableHoles.Count-1)];
+		// The integer Random.Range excludes its upper bound, so Count lets any entry be picked.
+		return (int)selectableHoles[Random.Range(0, selectableHoles.Count)];
 	}
 	
 	public void RandomizeArray(List<int> arr) {
 		for (int i=arr.Count-1; i>0; i--){
-			// The integer Random.Range excludes i, so an element never stays in place in a given
-			// step.
-			int n = Random.Range(0, i);
+			// The integer Random.Range excludes its upper bound, so i + 1 lets an element stay in
+			// place.
+			int n = Random.Range(0, i + 1);
 			int t = arr[i];
 			arr[i] = arr[n];
 			arr[n] = t;

@@ -122,6 +122,7 @@ public class UniversalSwitch : MonoBehaviour {
 		for (int j=0; j<movers.Length; j++) {
 			// Home positions are local, so movers keep working if the parent moves.
 			movers[j].startPosition = movers[j].moveObject.transform.localPosition;
+			movers[j].targetPosition = movers[j].startPosition;
 			movers[j].stopped = true;
 		}
 		// initialize rotators

@@ -84,6 +84,11 @@ public class Arenas2 {
 			if (turn == 1) Assert.Equal(battle.deathHoles[3 - first - chosen].probability - 1, battle.deathHoles[first].probability);
 			first = chosen;
 		}
+		// With a player near every hole but the one about to open, one of them is chosen all the same.
+		int opening = battle.nextHole;
+		for (int i = 0; i < 4; i++) if (i != opening) covers[i].transform.position = P(0).transform.position + Vector3.right * 3;
+		PassTurn();
+		Assert.NotEqual(opening, battle.nextHole);
 		NoErrors();
 	}
 
@@ -149,8 +154,8 @@ public class Arenas2 {
 	public void SwitchSpendsItsTurnBudgetOnDoorGatePusherAndGridlockDoor() {
 		int s = Match(), o = 1 - s;
 		Vector3 c = Vector3.up, b = P(o).transform.position, door0 = c + Vector3.right * 5, door1 = door0 + Vector3.forward * 5;
-		UniversalSwitch sw = null;
-		GameObject door = null, gate = null, bumper = null;
+		UniversalSwitch sw = null, forced = null;
+		GameObject door = null, gate = null, bumper = null, hatch = null;
 		PusherObject pusher = null;
 		Host.Build(() => {
 			Obj("SwitchController", Vector3.zero, GamePrime.instance.transform).AddComponent<SwitchController>();
@@ -170,6 +175,9 @@ public class Arenas2 {
 			sw.triggerObjects = new[] { new UniversalSwitch.TriggerObject { triggerObjects = new[] { gridlock }, positionMatters = false, linkedToTriggerSwitches = new UniversalSwitch[0] } };
 			bumper = Obj("Bumper", b + Vector3.forward * 3);
 			Box<ImpactToggle>(bumper, Vector3.one, false).linkedSwitch = sw;
+			hatch = Obj("Hatch", c + Vector3.back * 25);
+			forced = Switch(Obj("ForcedSwitch", c + Vector3.back * 20), 1);
+			forced.movers = new[] { new UniversalSwitch.Mover { moveObject = hatch, moveTarget = Obj("HatchOpen", c + Vector3.back * 30), duration = 0.5f } };
 		});
 		// The other player slides into the impact toggle: all the switch holds goes into action.
 		P(o).rigidbody.velocity = Vector3.forward * 10;
@@ -189,6 +197,10 @@ public class Arenas2 {
 		Host.Run(2);
 		Assert.InRange(Quaternion.Angle(gate.transform.rotation, Quaternion.identity), 0f, 1f);
 		Assert.True(door.transform.position == door0 && !pusher.forceActive && Saw("[animation] GridlockDoor: Close"));
+		// Forced, a mover away from the origin first goes out to its target.
+		forced.ForceActivate();
+		Host.Run(1);
+		Assert.Equal(c + Vector3.back * 30, hatch.transform.position);
 		NoErrors();
 	}
 

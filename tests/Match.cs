@@ -195,6 +195,19 @@ public class Match {
 		P(0).rigidbody.velocity = P(1).rigidbody.velocity = new Vector3(150, 0, 0);
 		World.Type("wait 2");
 		Assert.True(Saw("[text] Banner: DRAW") && Saw("[sound] sfx_Draw"));
+		// Two against one, after one of four leaves in the lobby: when all three fall together it is a draw.
+		World.Match(new[] { "human", "human", "human", "human" }, "tap TeamParty", "tap ReturnToPlayers", "wait 1.2", "tap Shuttle3/Unjoin", "wait 1.2", "tap Arenas", "wait 1.2");
+		Assert.Equal(3, GamePrime.instance.PlayerCount());
+		// With lives, the one-player team misses its turn while its player is down, and he comes back.
+		GameLobby.lives = GameLobby.respawnRace = true;
+		Fall(1);
+		World.Type("wait 1");
+		for (int i = 0; i < 6 && P(1).dead; i++) { WaitTurn(); PassTurn(); }
+		Assert.False(P(1).dead);
+		GameLobby.lives = GameLobby.respawnRace = false;
+		for (int i = 0; i < 3; i++) P(i).rigidbody.velocity = new Vector3(150, 0, 0);
+		World.Type("wait 2");
+		Assert.True(Saw("[text] Banner: DRAW"));
 		NoErrors();
 	}
 
@@ -207,6 +220,13 @@ public class Match {
 		for (int i = 1; i < 8; i++) Assert.NotEqual(GameLobby.players[turns[i]].team, GameLobby.players[turns[i - 1]].team);
 		Assert.Equal(4, new System.Collections.Generic.HashSet<int>(turns.GetRange(0, 4)).Count);
 		Assert.Equal(4, new System.Collections.Generic.HashSet<int>(turns.GetRange(4, 4)).Count);
+		// With lives, a team that has fallen misses its turns, and both its players come back in turn.
+		GameLobby.lives = GameLobby.respawnRace = true;
+		Fall(0);
+		Fall(2);
+		World.Type("wait 1");
+		for (int i = 0; i < 12 && (P(0).dead || P(2).dead); i++) { WaitTurn(); PassTurn(); }
+		Assert.False(P(0).dead || P(2).dead);
 		NoErrors();
 	}
 

@@ -73,7 +73,7 @@ public class Match2 {
 	[Fact]
 	public void RealTimeHasNoTurnsEveryoneFiresAndNextComesEveryTurnDuration() {
 		World.Start();
-		Random.seed = 1;
+		Random.seed = 2;
 		Host.Start("Menu");
 		Host.Run(1.2f);
 		World.Type("tap Options", "tap Realtime", "tap CloseOptions", "tap Start", "wait 1.2", "tap Shuttle0/Join", "tap Shuttle1/JoinAI", "wait 1.2", "tap Arenas", "wait 1.2", "tap Play");
@@ -165,6 +165,11 @@ public class Match2 {
 	[Fact]
 	public void EachPickGivesHalfItsShareToTheOthers() {
 		Humans();
+		// A debug power-up on a crate before any pick: the crate carries it.
+		GameLobby.debugPowerup = 6;
+		Crates().lastSpawnedPowerUp = -1;
+		Assert.Equal(6, Plane(0).powerUpID);
+		GameLobby.debugPowerup = 0;
 		PowerUpPrime.PowerUpController[] table = Crates().powerUpController;
 		float[] before = System.Array.ConvertAll(table, c => c.percentage);
 		PowerUp crate = Plane(0);
