@@ -189,10 +189,9 @@ public class AIController : MonoBehaviour {
 			if(decisionMatrix[maxScore].playerID == playerController.playerID){
 				direction1 = aiControllerPrime.holes[decisionMatrix[maxScore].hole].transform.position - difference;
 				direction1.y = 0;
-				// Ten units opposite the hole direction, measured from the AI's own position; the
-				// line toward it is searched for a wall hit that is far enough and clear of holes.
-				aimTarget = direction1.normalized * -10.0f + playerController.transform.position;
-				aimTarget = FindSafeWall(aimTarget - playerController.transform.position);
+				// The line from the AI opposite the hole direction is searched for a wall hit that
+				// is far enough and clear of holes.
+				aimTarget = FindSafeWall(direction1.normalized * -10.0f);
 				// Ten extra seconds delay detonation well past arrival.
 				timeToDetonate = (aimTarget - target).magnitude / playerController.ballSpeed + 10;
 			}else{
