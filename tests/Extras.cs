@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static World;
 
-// Jobs 16-20: the tutorial, ads between maps, analytics, music and sound, cameras and effects, run from the start on
+// The tutorial, ads between maps, analytics, music and sound, cameras and effects, run from the start on
 // typed input, and the rules they rest on.
 public class Extras {
 	static readonly string[] humanAndCpu = { "human", "cpu" }, twoHumans = { "human", "human" };
@@ -17,7 +17,7 @@ public class Extras {
 	}
 	static void PressNext() { World.Type("key Escape", "wait 1", "tap Next", "wait 0.5"); }
 
-	// Job 17: Next with ads on shows the network interstitial, whose dismissal loads the next map; then our own ad swings
+	// Next with ads on shows the network interstitial, whose dismissal loads the next map; then our own ad swings
 	// in and pauses the game, and a click on it goes to the lobby's store at the advertised pack.
 	[Fact]
 	public void AdsBetweenMapsInterstitialThenOurAdClickedToTheStore() {
@@ -62,7 +62,7 @@ public class Extras {
 		NoErrors();
 	}
 
-	// Job 16: with Instructions on, the human's hint screen leads through the turn: touch and drag, aim and fire, tap to
+	// With Instructions on, the human's hint screen leads through the turn: touch and drag, aim and fire, tap to
 	// explode; the hints ride on the cannon and go dark when the turn ends. The CPU's screen is kept but hidden.
 	[Fact]
 	public void TutorialHintsLeadTheHumanThroughATurn() {
@@ -97,7 +97,7 @@ public class Extras {
 		NoErrors();
 	}
 
-	// Job 18: analytics from the lobby's start through the launch and the first turn to a death and the win.
+	// Analytics from the lobby's start through the launch and the first turn to a death and the win.
 	[Fact]
 	public void AnalyticsTrackLobbyLaunchFirstTurnDeathAndWin() {
 		World.Match(humanAndCpu);
@@ -125,7 +125,7 @@ public class Extras {
 		Assert.True(GameLobby.players[1].dead && GA.events.Count == before);
 	}
 
-	// Job 19: the lobby music plays and fades out at the launch; the match music starts after its delay, pauses with the
+	// The lobby music plays and fades out at the launch; the match music starts after its delay, pauses with the
 	// pause menu and plays again on Resume.
 	[Fact]
 	public void MusicPlaysFadesAtLaunchAndPausesWithTheGame() {
@@ -161,7 +161,7 @@ public class Extras {
 		Assert.True(Saw("[sound] sfx_Win") && Saw("[error] There was no sound clip found that matched the name Nothing!"));
 	}
 
-	// Job 20: the match fades in under its banners; the turn's timer arc shrinks from the turn's progress; a ball in
+	// The match fades in under its banners; the turn's timer arc shrinks from the turn's progress; a ball in
 	// flight casts its shadow on the ground; the blast leaves an effect that destroys itself after its duration.
 	[Fact]
 	public void MatchFadesInWithBannersTurnArcBallShadowAndBlastEffect() {

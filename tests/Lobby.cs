@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static World;
 
-// Jobs 2-6: the lobby, run from the start on typed input, and the rules they rest on.
+// The lobby, run from the start on typed input, and the rules they rest on.
 public class Lobby {
 	// Boots into the lobby, goes to the players (the shuttle cameras) and carries out the typed lines.
 	static void AtPlayers(params string[] lines) {

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static World;
 
-// Jobs 7-10 and 15: the match, run from the start on typed input, and the rules they rest on.
+// The match, run from the start on typed input, and the rules they rest on.
 public class Match {
 	static readonly string[] humanAndCpu = { "human", "cpu" }, twoHumans = { "human", "human" };
 	// The shooter hits the other player, who slides off the arena.

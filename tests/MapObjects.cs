@@ -3,9 +3,9 @@ using UnityEngine;
 using Xunit;
 using static World;
 
-// Jobs 26-30: the map objects are built inside a running match of the start's arena scene and driven by the game's own
+// The map objects are built inside a running match of the start's arena scene and driven by the game's own
 // turns, shots, blasts and contacts; then the rules those mechanics rest on.
-public class Arenas2 {
+public class MapObjects {
 	// Two humans; returns the player whose turn it is.
 	static int Match() {
 		World.Match(new[] { "human", "human" });

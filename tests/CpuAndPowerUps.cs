@@ -4,9 +4,9 @@ using UnityEngine;
 using Xunit;
 using static World;
 
-// Jobs 11-14: CPU players, real-time mode, crates and holsters, power-up shots, run from the start, and the rules they
+// CPU players, real-time mode, crates and holsters, power-up shots, run from the start, and the rules they
 // rest on.
-public class Match2 {
+public class CpuAndPowerUps {
 	static PowerUpPrime Crates() { return GamePrime.instance.powerUpPrime; }
 	static Vector3 Flat(Vector3 v) { return new Vector3(v.x, 0, v.z); }
 	// Two humans; returns the player whose turn it is.

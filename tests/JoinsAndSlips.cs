@@ -2,9 +2,9 @@ using UnityEngine;
 using Xunit;
 using static World;
 
-// The joins and slips of issue 4, each through the game's own code: in the start's scenes where they belong to the
+// Joins and slips mended in the game, each through the game's own code: in the start's scenes where they belong to the
 // lobby or a match, on map objects built on the stand-in where they belong to a map.
-public class Mends {
+public class JoinsAndSlips {
 
 	[Fact]
 	public void TeamPartyTurnsTheShuttles() {

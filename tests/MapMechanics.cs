@@ -4,10 +4,10 @@ using UnityEngine;
 using Xunit;
 using static World;
 
-// Jobs 21-25: the arena mechanics of The Dice, Boom Sumo, Plate Tectonics, Crumbling Floor and Fall In The Hole, their
+// The arena mechanics of The Dice, Boom Sumo, Plate Tectonics, Crumbling Floor and Fall In The Hole, their
 // objects built on the arena scene of a match launched from the lobby by two human players (RED and GREEN), and the
 // rules they rest on. Turns pass on the human shot timer (10 s).
-public class Arenas1 {
+public class MapMechanics {
 	// Launches the map; atLoad builds objects as part of its scene (before GamePrime starts). Returns at "BEGIN!".
 	static void Play(string map, Action atLoad = null) {
 		World.Start();
