@@ -294,7 +294,7 @@ public class GamePrime : MonoBehaviour {
 	public void SpawnPlayer(int playerID) {
 		int spawnIndex = LocateSpawnPoint(playerID);
 		
-		Transform spawn = (Transform)spawns[spawnIndex].transform;
+		Transform spawn = spawns[spawnIndex].transform;
 		GameObject newPlayer = (GameObject) Instantiate(playerPrefab, spawn.position, spawn.rotation);
 		newPlayer.name = "Player" + playerID;
 		GameLobby.players[playerID].transform = newPlayer.transform;
@@ -552,7 +552,7 @@ public class GamePrime : MonoBehaviour {
 		GameLobby.players[playerID].readyForRespawn = false;
 		// Find next available spawn point
 		int spawnIndex = LocateSpawnPoint(playerID);
-		Transform spawn = (Transform)spawns[spawnIndex].transform;
+		Transform spawn = spawns[spawnIndex].transform;
 		Transform dropZone = spawns[spawnIndex].GetComponent<SmartSpawn>().dropZone;
 		// The blast at the drop zone pushes other players off the spawn. The respawning player's
 		// own id is excluded.

@@ -14,7 +14,7 @@ public class Meteor : MonoBehaviour
     void Start()
     {
         // Random aim point on the arena floor; integer Range means exclusive upper bounds.
-        Vector3 randPos = new Vector3((float)Random.Range(-80, 80), 0, (float)Random.Range(-40, 40));
+        Vector3 randPos = new Vector3(Random.Range(-80, 80), 0, Random.Range(-40, 40));
         // Velocity scales with distance, so every meteor arrives in roughly the same time.
         rigidbody.velocity = (randPos - transform.position) * meteorSpeed;
         rigidbody.AddTorque(randPos, ForceMode.Impulse);

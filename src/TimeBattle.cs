@@ -26,10 +26,10 @@ public class TimeBattle : MonoBehaviour {
 	public LayerMask 			playerMask;
 
 	public void Awake() {
-		GameObject gameObject = GameObject.Find("GamePrime");
+		GameObject gamePrimeObject = GameObject.Find("GamePrime");
 		// Reparents this object under GamePrime; throws if no such object exists.
-		transform.parent = gameObject.transform;
-		gamePrime = (GamePrime)gameObject.GetComponent<GamePrime>();
+		transform.parent = gamePrimeObject.transform;
+		gamePrime = gamePrimeObject.GetComponent<GamePrime>();
 	}
 	
 	public void Start() {
@@ -158,7 +158,7 @@ public class TimeBattle : MonoBehaviour {
 		}
 		RandomizeArray(selectableHoles);
 		// The integer Random.Range excludes its upper bound, so Count lets any entry be picked.
-		return (int)selectableHoles[Random.Range(0, selectableHoles.Count)];
+		return selectableHoles[Random.Range(0, selectableHoles.Count)];
 	}
 	
 	public void RandomizeArray(List<int> arr) {

@@ -106,7 +106,7 @@ public class UniversalSwitch : MonoBehaviour {
 	// Initial initialization
 	public void Start() {
 		if (GetComponent<Utility>()) {
-			utility = (Utility)GetComponent<Utility>();
+			utility = GetComponent<Utility>();
 		}
 		InitObjects();
 	}

@@ -48,7 +48,7 @@ public class Utility : MonoBehaviour {
 	/// </summary>
 	public void SpawnAttachedEffect(string effect)
 	{
-		GameObject targetObject = (GameObject)Resources.Load(effect) as GameObject;
+		GameObject targetObject = Resources.Load(effect) as GameObject;
 		if (!targetObject)
 		{
 			Debug.LogError("There was no particle found that matched the name " + effect + "!");
@@ -65,7 +65,7 @@ public class Utility : MonoBehaviour {
 	
 	public void SpawnAttachedEffect(string effect, Vector3 offset)
 	{
-		GameObject targetObject = (GameObject)Resources.Load(effect) as GameObject;
+		GameObject targetObject = Resources.Load(effect) as GameObject;
 		if (!targetObject)
 		{
 			Debug.LogError("There was no particle found that matched the name " + effect + "!");
@@ -86,7 +86,7 @@ public class Utility : MonoBehaviour {
 	/// </summary>
 	public void SpawnAttachedEffectToTransformWithPositionAndYRotation(string effect, Transform target, Vector3 pos, int rot)
 	{
-		GameObject targetObject = (GameObject)Resources.Load(effect) as GameObject;
+		GameObject targetObject = Resources.Load(effect) as GameObject;
 		
 		GameObject newEffect = (GameObject)Instantiate(targetObject, pos, Quaternion.Euler(0, rot, 0) * targetObject.transform.rotation);
 		
