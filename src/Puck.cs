@@ -85,9 +85,8 @@ public class Puck : MonoBehaviour
 		while(earthquakeTimer > Time.time)
 		{
 			Vector2 newPosition = Random.insideUnitCircle;
-			int randomForce = earthquakeForce;
 			// Adding the puck's height gives the force an upward part equal to its y position.
-			Vector3 forceVector = new Vector3(newPosition.x, 0, newPosition.y) * randomForce + new Vector3(0, transform.position.y, 0);
+			Vector3 forceVector = new Vector3(newPosition.x, 0, newPosition.y) * earthquakeForce + new Vector3(0, transform.position.y, 0);
 			// The force is worked out before the wait, so one push can land just after the timer
 			// has run out.
 			yield return new WaitForSeconds( 0.2f );

@@ -244,10 +244,9 @@ public class SmartBall : MonoBehaviour
                             {
                                 BreakFloor floorScript = (BreakFloor)collider.GetComponent(typeof(BreakFloor));
                                 RaycastHit hit;
-                                Vector3 down = explosionPos;
                                 // Only the tile directly under the blast centre breaks, even if
                                 // other tiles are inside the radius.
-                                Physics.Raycast(down, -1 * Vector3.up, out hit, 100.0f, breakLayer);
+                                Physics.Raycast(explosionPos, -1 * Vector3.up, out hit, 100.0f, breakLayer);
                                 if (hit.collider == null)
                                     break;
 
