@@ -212,9 +212,9 @@ public class AIController : MonoBehaviour {
 			timeToDetonate = (aimTarget - target).magnitude / playerController.ballSpeed + 10;
 			break;
 		}
-		Vector3 direction = (aimTarget - playerController.turret.transform.position);
-		this.direction = AngleDir(playerController.turret.transform.forward, direction, Vector3.up);
-		angleBetween = Vector3.Angle(playerController.turret.transform.forward, direction);
+		Vector3 aimDirection = (aimTarget - playerController.turret.transform.position);
+		direction = AngleDir(playerController.turret.transform.forward, aimDirection, Vector3.up);
+		angleBetween = Vector3.Angle(playerController.turret.transform.forward, aimDirection);
 		// The random error is scaled by the square of (1 - level/(max+1)); e.g. with timeError
 		// 0.5, level 3 and max 3 the factor is 0.0625, so the error stays within ±0.03125 s, and
 		// at level 0 it is the full ±0.5 s.
@@ -280,12 +280,12 @@ public class AIController : MonoBehaviour {
 				Debug.Log("xDifference: " + offsetX + ", yDifference: " + offsetY);
 			}
 			Vector3 firstPass; //direction vector
-			float i; //half of the larger offset
+			float halfOffset; //half of the larger offset
 			if(Mathf.Abs(offsetX) > Mathf.Abs(offsetY)){ //back and forth
-				i = offsetX / 2;
+				halfOffset = offsetX / 2;
 				firstPass = Vector3.forward;
 			}else{ //left and right
-				i = offsetY / 2;
+				halfOffset = offsetY / 2;
 				firstPass = Vector3.right;
 			}
 			RaycastHit[] wallCheckEnd = Physics.RaycastAll(playerController.turret.transform.position + (heightCorrect * Vector3.up), firstPass, 1000f,lineOfSightCheck.value);
@@ -303,9 +303,9 @@ public class AIController : MonoBehaviour {
 				}
 			}
 			if(firstPass == Vector3.forward){
-				firstPass = Vector3.right * i;
+				firstPass = Vector3.right * halfOffset;
 			}else{
-				firstPass = Vector3.forward * i;
+				firstPass = Vector3.forward * halfOffset;
 			}
 			// Starting guess is the nearest wall in the axis crossing the larger offset, shifted
 			// along the other axis by half that offset.

@@ -112,17 +112,17 @@ public class AdController : MonoBehaviour {
 		float bestFitX = adMaxX - border * 2.0f;
 		float bestFitZ = bestFitX / GameStore.gs.mapPacks[0].ads[adLoc].aspect;
 
-		float bestFitX2 = (adMaxY - border * 2.0f);
-		float bestFitZ2 = (GameStore.gs.mapPacks[0].ads[adLoc].aspect * bestFitX2);
+		float bestFitZ2 = (adMaxY - border * 2.0f);
+		float bestFitX2 = (GameStore.gs.mapPacks[0].ads[adLoc].aspect * bestFitZ2);
 
 		float bestFit;
 		float bestFit2;
-		if(bestFitZ <= bestFitX2) {
+		if(bestFitZ <= bestFitZ2) {
 			bestFit = bestFitX;
 			bestFit2 = bestFitZ;
-		} else if(bestFitZ2 <= bestFitX) {
-			bestFit = bestFitZ2;
-			bestFit2 = bestFitX2;
+		} else if(bestFitX2 <= bestFitX) {
+			bestFit = bestFitX2;
+			bestFit2 = bestFitZ2;
 		} else {
 			bestFit = -1;
 			bestFit2 = -1;

@@ -392,13 +392,13 @@ public class PlayerController : MonoBehaviour {
 		}
 	}
 
-	public void Respawn(Vector3 pos, Quaternion loc){
+	public void Respawn(Vector3 pos, Quaternion rot){
 		dead = false;
 		if(corpse){
 			Destroy (corpse);
 		}
 		thisTransform.position = pos;
-		thisTransform.rotation = loc;
+		thisTransform.rotation = rot;
 		weeOne.gameObject.SetActive(true);
 		boatModel.gameObject.SetActive(true);
 		utility.SpawnAttachedEffect("Respawn");
@@ -460,7 +460,7 @@ public class PlayerController : MonoBehaviour {
 		utility.SpawnAttachedEffectToTransformWithPositionAndYRotation("CannonFire", turret, cannonTip.position, 90);
 	}
 
-	public void TakeHit(int playerID){
+	public void TakeHit(int attackerID){
 		utility.SpawnEffect("TakeHit");
 		audio.PlayOneShot(soundEffects.takeHit);
 		if(immovable){
@@ -469,7 +469,7 @@ public class PlayerController : MonoBehaviour {
 		if(hookObject){
 			Destroy (hookObject);
 		}
-		lastHit = playerID;
+		lastHit = attackerID;
 		// Ragdoll lasts 1.5 seconds after a hit.
 		Invoke("StopHit", 1.5f);
 		weeOne.GoHeadAndArms();
@@ -621,10 +621,9 @@ public class PlayerController : MonoBehaviour {
 		gamePrime.Opened();
 		while(earthquakeTimer > Time.time) {
 			Vector2 newPosition = Random.insideUnitCircle;
-			int randomForce = earthquakeForce;
 			// Each 0.2 s a random horizontal push of up to earthquakeForce is applied, plus an
 			// upward term equal to the player's current height.
-			Vector3 forceVector = new Vector3(newPosition.x, 0, newPosition.y) * randomForce + new Vector3(0, thisTransform.position.y, 0);
+			Vector3 forceVector = new Vector3(newPosition.x, 0, newPosition.y) * earthquakeForce + new Vector3(0, thisTransform.position.y, 0);
 			yield return new WaitForSeconds(0.2f);
 			boatCollider.AddForce(forceVector);
 		}
@@ -799,10 +798,10 @@ public class PlayerController : MonoBehaviour {
 		float posMod = Mathf.Repeat(Time.time, 1f);
 		posMod = Mathf.FloorToInt(posMod * 20);
 		posMod = posMod / -20;
-		Vector2 foo;
-		foo.x = posMod;
-		foo.y = lineRenderer.material.mainTextureOffset.y;
-		lineRenderer.material.mainTextureOffset = foo;
+		Vector2 textureOffset;
+		textureOffset.x = posMod;
+		textureOffset.y = lineRenderer.material.mainTextureOffset.y;
+		lineRenderer.material.mainTextureOffset = textureOffset;
 		lineRenderer.material.SetTextureOffset("Particles/Additive", new Vector2(posMod, 0));
 	}
 
